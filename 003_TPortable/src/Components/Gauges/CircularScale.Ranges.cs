@@ -1,0 +1,41 @@
+using System.Windows;
+using OpenSilver;
+
+namespace T.Portable.Components.Gauges
+{
+    /// <summary>
+    /// Not read by the shown code.
+    /// </summary>
+    public enum RangeCap
+	{
+        None,
+        Start,
+        End,
+        Both,
+    }
+
+    public enum RangePointerPosition
+	{
+        Inside,
+
+        Outside,
+
+        Cross,
+
+        Custom
+	}
+
+    public enum RangePosition
+	{
+        Inside,
+
+        /// <summary>
+        /// Not read by the shown code, which always draws the rim from ranges[0].
+        /// </summary>
+        SetAsGaugeRim,
+
+        Outside,
+
+        Custom
+	}
+}
