@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using T.Toolkit;
 using T.Toolkit.Wpf;
+using Wpf = T.Toolkit.Wpf;
 using T.Library;
 using System.Threading.Tasks;
 
