@@ -1140,7 +1140,7 @@ namespace T.Portable.Controls
                     if (pointerThicknessRun != null)
                     {
                         gScale.Pointers[0].RangePointerStrokeThickness = TK.To<double>(await pointerThicknessRun.GetValueAsync());
-                        gScale.Pointers[0].NeedlePointerStrokeThickness = gScale.Pointers[0].RangePointerStrokeThickness;
+                        gScale.Pointers[0].NeedlePointerStrokeThickness = TK.To<double>(await pointerThicknessRun.GetValueAsync());
                     }
 
                     if (gScale.Pointers.Count > 1)
@@ -1152,7 +1152,7 @@ namespace T.Portable.Controls
                         if (pointerThicknessRun != null)
                         {
                             gScale.Pointers[1].RangePointerStrokeThickness = TK.To<double>(await pointerThicknessRun.GetValueAsync());
-                            gScale.Pointers[1].NeedlePointerStrokeThickness = gScale.Pointers[1].RangePointerStrokeThickness;
+                            gScale.Pointers[1].NeedlePointerStrokeThickness = TK.To<double>(await pointerThicknessRun.GetValueAsync());
                         }
                     }
                 }

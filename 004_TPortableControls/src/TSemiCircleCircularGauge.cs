@@ -311,7 +311,7 @@ namespace T.Portable.Controls
         {
             set
             {
-                this.SweepAngle = TConvert.ToDouble(value);
+                this.EndAngle = TConvert.ToDouble(value);
             }
         }
 

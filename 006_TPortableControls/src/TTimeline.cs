@@ -762,6 +762,18 @@ namespace T.Portable.Controls
                     string timePortionextra4 = TConvert.To<string>(timelineData[Col.Extra4]);
                     string timePortionextra5 = TConvert.To<string>(timelineData[Col.Extra5]);
 
+                    // Check if the first row in the dataset is higher than the start time portion, then fill the difference units with blank
+                    if (timelineRowCounter == 0)
+                    {
+                        // Only the first row can add the lead-in filler. It covers the gap
+                        // from the window start to the first row's start.
+                        if (timePortionStartTime > startTimePortion)
+                        {
+                            TimeSpan tsLastBitTimePortion = timePortionStartTime - startTimePortion;
+                            mUpdatedTimelineDataTable.Rows.Add(new object[] { startTimePortion, tsLastBitTimePortion.TotalMinutes, 0, "Data not available" });
+                        }
+                    }
+
                     //
                     // Last index
                     //
@@ -805,18 +817,6 @@ namespace T.Portable.Controls
                     //
                     else
                     {
-                        // Check if the first row in the dataset is higher than the start time portion, then fill the difference units with blank
-                        if (timelineRowCounter == 0)
-                        {
-                            // Only the first row can add the lead-in filler. It covers the gap
-                            // from the window start to the first row's start.
-                            if (timePortionStartTime > startTimePortion)
-                            {
-                                TimeSpan tsLastBitTimePortion = timePortionStartTime - startTimePortion;
-                                mUpdatedTimelineDataTable.Rows.Add(new object[] { startTimePortion, tsLastBitTimePortion.TotalMinutes, 0, "Data not available" });
-                            }
-                        }
-
                         // If both, start time and end time is inside the timeportion, add it
                         if (timePortionStartTime >= startTimePortion && timePortionStartTime <= endTimePortion)
                         {
@@ -831,9 +831,11 @@ namespace T.Portable.Controls
                                 // Safe to index counter + 1 here, because the last row takes the
                                 // other branch.
                                 var nextTimePortion = TConvert.To<DateTime>(mTimelineDataTable.Rows[timelineRowCounter + 1][Col.StartTime]);
+                                if (nextTimePortion > endTimePortion) nextTimePortion = endTimePortion;
 
-                                // A gap before the next row's start becomes a "Blank" row.
-                                // Overlapping rows get no filler.
+                                // A gap before the next row's start, or before the window end when
+                                // that comes first, becomes a "Blank" row. Overlapping rows get no
+                                // filler.
                                 if (nextTimePortion > timePortionStartTime.AddMinutes(timePortionDuration))
                                 {
                                     TimeSpan tsDifference = nextTimePortion - timePortionStartTime.AddMinutes(timePortionDuration);

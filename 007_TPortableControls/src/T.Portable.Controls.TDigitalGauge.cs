@@ -400,9 +400,9 @@ namespace T.Portable.Controls
 
             WK.EndInit(this);
 
-            // The display is rebuilt from the backing fields, so sizes set before EndInit carry
-            // over. Value goes back to "123" and the stroke takes the Arg theme colour.
-            segments = new SevenSegmentDisplay() { CharacterHeight = _characterHeight, CharacterWidth = _characterWidth, Spacing = _spacing, Value = "123", CharacterStroke = new SolidColorBrush(WK.GetThemeColor(eTKBrush.Arg)) };
+            // The display is rebuilt from the backing fields, so sizes and margin set before
+            // EndInit carry over. Value goes back to "123" and the stroke takes the Arg theme colour.
+            segments = new SevenSegmentDisplay() { CharacterHeight = _characterHeight, CharacterWidth = _characterWidth, Spacing = _spacing, Margin = _controlMargin, Value = "123", CharacterStroke = new SolidColorBrush(WK.GetThemeColor(eTKBrush.Arg)) };
             segments.Canvas.VerticalAlignment = VerticalAlignment.Center;
             segments.Canvas.HorizontalAlignment = HorizontalAlignment.Center;
             // The border holds only the segment canvas and replaces any earlier Content.
@@ -422,8 +422,8 @@ namespace T.Portable.Controls
                 segments.CharacterStroke = brush;
 
 
-            // Outside design mode nothing is drawn here, so the canvas built in EndInit stays
-            // empty until the first HandleTagEvent draws a value.
+            // Outside design mode nothing is drawn here; StartRuntime's first HandleTagEvent
+            // draws the value.
             if (WK.IsDesignMode)
             {
                 segments.Value = DesignerText;
@@ -471,6 +471,8 @@ namespace T.Portable.Controls
             // running.
             if (WK.IsUpdatingReport == false && or != null)
                 or.RegisterEvent(HandleTagEvent);
+            // Queued once, so the current value shows without waiting for a change.
+            ObjectReference.AddEventToExecute(HandleTagEvent);
         }
 
         public async Task HandleTagEvent()

@@ -308,8 +308,8 @@ namespace T.Portable.Controls
             set { _maxValueLink = value; }
         }
 
-        private double _startAngle = 110d;
-        [System.ComponentModel.DefaultValue(110d)]
+        private double _startAngle = 135d;
+        [System.ComponentModel.DefaultValue(135d)]
         public double StartAngle
         {
             get

@@ -220,7 +220,6 @@ namespace T.Portable.Controls
                 if (linkedValueRun != null)
                 {
                     gScale.Pointers[0].Value = TK.To<double>(await linkedValueRun.GetValueAsync());
-                    gScale.Pointers[1].Value = gScale.Pointers[0].Value;
                 }
 
                 // The clamp runs after the limits are final, so it uses the swapped and widened
@@ -233,6 +232,12 @@ namespace T.Portable.Controls
                 if (gScale.Pointers[0].Value > gScale.EndValue)
                 {
                     gScale.Pointers[0].Value = gScale.EndValue;
+                }
+
+                // The second needle, when it is on the scale, copies the clamped value.
+                if (gScale.Pointers.Count > 1)
+                {
+                    gScale.Pointers[1].Value = gScale.Pointers[0].Value;
                 }
 
                 if (range1Run != null)

@@ -474,12 +474,7 @@ namespace T.Portable.Components.Gauges
                     return;
 
                 }
-                    // With ticks hidden the rim range is not updated either.
-                    if (!ShowTicks)
-                    {
-                        return;
-                    }
-
+                    Interop.ExecuteJavaScript(@"$0.minimum = $1", circularScale, startValue);
                     Interop.ExecuteJavaScript(@"$0.ranges[0].start = $1", circularScale, startValue);
                 
                 
@@ -499,12 +494,8 @@ namespace T.Portable.Components.Gauges
                 {
                     return;
                 }
-                    if (!ShowTicks)
-                    {
-                        return;
-                    }
-
-                // Only the rim range end changes here; axis maximum is set only by initial setup.
+                // The axis maximum and the rim range end move together.
+                Interop.ExecuteJavaScript(@"$0.maximum = $1", circularScale, endValue);
                 Interop.ExecuteJavaScript(@"$0.ranges[0].end = $1", circularScale, endValue);
                 
             }

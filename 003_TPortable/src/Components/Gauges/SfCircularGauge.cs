@@ -1042,14 +1042,15 @@ namespace T.Portable.Components.Gauges
         {
 
 
-            // The slot is loaded first so the widths can be read back and written onto the same
-            // object.
+            // The widths set before load are read from the placeholder object, then the slot is
+            // loaded and they are written onto it.
+            double startWidth = this.StartWidth, endWidth = this.EndWidth;
             this.LoadCircularRangesFromWebAssemblyControl();
             OpenSilver.Interop.ExecuteJavaScript(@"$0.start = $1", this.circularRange, this.StartValue);
             OpenSilver.Interop.ExecuteJavaScript(@"$0.end = $1", this.circularRange, this.EndValue);
             OpenSilver.Interop.ExecuteJavaScript(@"$0.color = $1", this.circularRange, SfCircularGauge.BrushToRgbaString(this.Stroke));
-            OpenSilver.Interop.ExecuteJavaScript(@"$0.startWidth = $1", this.circularRange, this.StartWidth);
-            OpenSilver.Interop.ExecuteJavaScript(@"$0.endWidth = $1", this.circularRange, this.EndWidth);
+            OpenSilver.Interop.ExecuteJavaScript(@"$0.startWidth = $1", this.circularRange, startWidth);
+            OpenSilver.Interop.ExecuteJavaScript(@"$0.endWidth = $1", this.circularRange, endWidth);
             if (visibility == Visibility.Visible)
             {
                 OpenSilver.Interop.ExecuteJavaScript(@"$0.opacity = 1.0", this.circularRange);
