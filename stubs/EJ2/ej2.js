@@ -9,7 +9,7 @@ var ej = (typeof ej !== 'undefined') ? ej : (function () {
     var instances = [];
 
     function snapshot(component) {
-        return JSON.stringify(component, function (key, value) { return key.indexOf('rendered') === 0 ? undefined : value; });
+        return JSON.stringify(component, function (key, value) { return key === 'rendered' ? undefined : value; });
     }
 
     function define(name, defaults, render) {
@@ -25,7 +25,7 @@ var ej = (typeof ej !== 'undefined') ? ej : (function () {
         };
         Component.prototype.refresh = function () {
             render(this);
-            this.renderedState = snapshot(this);
+            Object.defineProperty(this, 'renderedState', { value: snapshot(this), writable: true, configurable: true, enumerable: false });
         };
         return Component;
     }
