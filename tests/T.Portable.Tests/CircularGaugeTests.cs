@@ -47,11 +47,14 @@ namespace T.Portable.Tests
         }
 
         [Fact]
-        public void CircularGaugeTickQuantityAndMinorTicksAreBounded()
+        public void CircularGaugeDefaultLinkIsReadAndTickQuantityAndMinorTicksAreBounded()
         {
             Host.Tag("Ticks.Major", 20);
             Host.Tag("Ticks.Minor", 30);
+            Host.Tag("Client.SimulationDouble", 33);
             var control = Host.Start(new TCircularGauge { MajorTicksQuantityLink = "@Ticks.Major", MinorTicksPerIntervalLink = "@Ticks.Minor" });
+
+            Assert.Equal(33, control.Pointer.Value);
 
             Assert.Equal(100 / 9d, control.Scale.Interval, 2);
             Assert.Equal(10, control.Scale.MinorTicksPerInterval);
