@@ -87,6 +87,7 @@ namespace System.Windows.Controls
         public Brush Background { get => GetLocal<Brush>(null); set => SetLocal(value); }
         public Brush Foreground { get => GetLocal<Brush>(null); set => SetLocal(value); }
         public double FontSize { get => GetLocal(11d); set => SetLocal(value); }
+        public FontFamily FontFamily { get => GetLocal<FontFamily>(null); set => SetLocal(value); }
     }
 
     public class ContentControl : Control

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Windows.Controls;
 using System.Windows.Media;
 using T.Portable.Components.Gauges;
 using T.Portable.Controls;
@@ -63,6 +65,7 @@ namespace T.Portable.Tests
             var control = Host.Show(new TCircularGauge());
             object gauge = Host.Ej2(control.Gauge);
             Assert.Equal("8px", Host.Text(gauge, "axes[0].labelStyle.font.size"));
+            string tickWidth = Host.Text(gauge, "axes[0].majorTicks.width");
 
             control.ShowLabels = false;
             control.ShowTicks = false;
@@ -72,6 +75,22 @@ namespace T.Portable.Tests
             Assert.Equal(0, Host.Number(gauge, "axes[0].majorTicks.height"));
             Assert.Equal(0, Host.Number(gauge, "axes[0].minorTicks.width"));
             Assert.Equal("#E6E6E6", Host.Text(gauge, "axes[0].labelStyle.font.color"));
+
+            control.ShowTicks = true;
+            Assert.Equal(tickWidth, Host.Text(gauge, "axes[0].majorTicks.width"));
+        }
+
+        [Fact]
+        public void GaugeWithAWidthAloneKeepsTheFullRadiusAndLabelFontReachesTheGaugeNotTheHeader()
+        {
+            var gauge = new SfCircularGauge { Width = 300, Scales = { new CircularScale() } };
+            System.Windows.Window.Current.Content = gauge;
+            Assert.Equal("100%", Host.Text(Host.Ej2(gauge), "axes[0].radius"));
+
+            var control = Host.Show(new TRangeCircularGauge());
+            control.LabelFontFamily = "Arial";
+            Assert.Equal("Arial", control.FontFamily.Source);
+            Assert.Equal("Verdana", ((Grid)control.Content).Children.OfType<TextBlock>().Single().FontFamily.Source);
         }
 
         [Fact]

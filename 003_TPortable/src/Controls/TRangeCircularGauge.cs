@@ -270,7 +270,7 @@ namespace T.Portable.Controls
                 if (_labelFontFamily != value)
                 {
                     _labelFontFamily = value;
-                    gHeader.FontFamily = new FontFamily(_labelFontFamily);
+                    this.FontFamily = new FontFamily(_labelFontFamily);
                     NotifyPropertyChanged("LabelFontFamily");
                 }
             }

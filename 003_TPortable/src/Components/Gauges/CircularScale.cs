@@ -94,14 +94,17 @@ namespace T.Portable.Components.Gauges
                 {
                     return;
                 }
-                // Only hiding is pushed here; turning ticks back on sends nothing until settings
-                // are applied again.
+                // Hiding zeroes the tick sizes; showing them again applies the settings again.
                 if (IsReady && !showTicks)
                 {
                     Interop.ExecuteJavaScript(@"$0.axes[0].majorTicks.width = $1", CircularGaugeWebAssemblyObject, 0);
                     Interop.ExecuteJavaScript(@"$0.axes[0].majorTicks.height = $1", CircularGaugeWebAssemblyObject, 0);
                     Interop.ExecuteJavaScript(@"$0.axes[0].minorTicks.width = $1", CircularGaugeWebAssemblyObject, 0);
                     Interop.ExecuteJavaScript(@"$0.axes[0].minorTicks.height = $1", CircularGaugeWebAssemblyObject, 0);
+                }
+                else if (IsReady)
+                {
+                    ApplyInitialSettingsToWebAssemblyObject();
                 }
             }
         }
@@ -129,12 +132,11 @@ namespace T.Portable.Components.Gauges
                 {
                     return;
                 }
-                // A font size of 0px hides labels in place of removing them; 8px is used here, not
-                // FontSize, which only initial setup uses.
+                // A font size of 0px hides labels in place of removing them.
                 double fontSize = 0;
                 if (showLabels)
                 {
-                    fontSize = 8;
+                    fontSize = FontSize;
                 }
                 if (IsReady)
                 {
@@ -522,8 +524,8 @@ namespace T.Portable.Components.Gauges
                         return;
                 }
                     
-                // Changing Interval does not resend the minor tick interval derived from it.
                 Interop.ExecuteJavaScript(@"$0.majorTicks.interval = $1", circularScale, interval);
+                Interop.ExecuteJavaScript(@"$0.minorTicks.interval = $1", circularScale, MinorTicksInterval);
                 
             }
         }

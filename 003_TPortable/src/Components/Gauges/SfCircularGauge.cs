@@ -333,8 +333,8 @@ namespace T.Portable.Components.Gauges
             if (!double.IsNaN(Width))
             {
                 // The axis radius is half the smaller side. For example, Width 300 and Height 200
-                // give "100".
-                radius = TConvert.ToString(Math.Min(Width, Height) / 2);
+                // give "100". Without a Height it stays "100%".
+                radius = double.IsNaN(Height) ? radius : TConvert.ToString(Math.Min(Width, Height) / 2);
                 // Sizes are clamped to at least 100. For example, 80 becomes "100" and 250 stays
                 // "250". NaN keeps "100%".
                 width = TConvert.ToString((Width <= 100) ? 100 : Width);
@@ -379,7 +379,7 @@ namespace T.Portable.Components.Gauges
                         if(pos < 0) {{ pos = 0; }}
                         if(pos > 8)  {{ pos = 8; }}
                     
-                        args.text = value[args.value];
+                        args.text = value[pos];
                     }}", this.circularGauge);
                 }
                 else
