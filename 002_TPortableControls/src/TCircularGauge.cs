@@ -1018,11 +1018,12 @@ namespace T.Portable.Controls
         }
 
         /// <summary>
-        /// Releases only the runtime references. The handlers attached in EndInit are not detached
-        /// here.
+        /// Releases the runtime references and the theme handler. The other handlers attached in
+        /// EndInit are not detached here.
         /// </summary>
         public void Dispose()
         {
+            WK.RuntimeThemeChanged -= WK_RuntimeThemeChanged;
             WK.Dispose(ref headerRun);
             WK.Dispose(ref minValueRun);
             WK.Dispose(ref maxValueRun);

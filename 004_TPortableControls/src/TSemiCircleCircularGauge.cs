@@ -362,7 +362,7 @@ namespace T.Portable.Controls
 
         public string RimThickness { set { RimThicknessLink = value; } }
 
-        [System.ComponentModel.DefaultValue(typeof(SolidColorBrush), "#FFC1C1C1")]
+        [System.ComponentModel.DefaultValue(typeof(SolidColorBrush), "#FF39B2C6")]
         public Brush RimStroke
         {
             get
@@ -573,6 +573,7 @@ namespace T.Portable.Controls
             WK.Dispose(ref maxValueRun);
             WK.Dispose(ref linkedValueRun);
             WK.Dispose(ref rimThicknessRun);
+            WK.RuntimeThemeChanged -= WK_RuntimeThemeChanged;
         }
 
         /// <summary>
@@ -635,7 +636,7 @@ namespace T.Portable.Controls
         {
             // The fields are resolved by reference, which bypasses the setters. No notification is
             // raised and the scale is not refreshed.
-            WK.ResolveLabel(symbol, ref this._minValueLink, eFieldTypeTk.BasicString);
+            WK.ResolveLabel(symbol, ref this._minValueLink, eFieldTypeTk.Numeric);
             WK.ResolveLabel(symbol, ref this._rmaxValueLink, eFieldTypeTk.Numeric);
             WK.ResolveLabel(symbol, ref this._linkedValue, eFieldTypeTk.All);
             WK.ResolveLabel(symbol, ref this._headerLink, eFieldTypeTk.BasicString);

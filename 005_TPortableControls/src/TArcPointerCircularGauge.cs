@@ -392,6 +392,7 @@ namespace T.Portable.Controls
 
             Brush fontColor = WK.GetBrush(WK.eThemeColor.FontColor) as Brush;
             this.gHeader.Foreground = fontColor;
+            this.gCenterText.Foreground = fontColor;
             this.gScale.LabelStroke = fontColor;
             // A theme change replaces the needle stroke, including one set through PointerStroke,
             // with the font colour.
@@ -478,6 +479,7 @@ namespace T.Portable.Controls
             WK.Dispose(ref this.linkedValueRun);
             WK.Dispose(ref this.rimThicknessRun);
             WK.Dispose(ref this.pointerThicknessRun);
+            WK.RuntimeThemeChanged -= this.WK_RuntimeThemeChanged;
         }
 
         /// <summary>
@@ -1296,7 +1298,7 @@ namespace T.Portable.Controls
         /// <summary>
         /// The color of the gauge background.
         /// </summary>
-        [DefaultValue(typeof(SolidColorBrush), "#FFC1C1C1")]
+        [DefaultValue(typeof(SolidColorBrush), "#FF39B2C6")]
         public Brush RimStroke
         {
             get

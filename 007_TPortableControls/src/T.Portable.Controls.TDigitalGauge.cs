@@ -51,10 +51,10 @@ namespace T.Portable.Controls
 
             // Variable to store the offset for the next character
             double xOffset = 0;
-            // With n characters this is (CharacterWidth + Spacing) * n + (n - 1) * Spacing. For
-            // example, three characters 30 wide with spacing 10 give 40 * 3 + 2 * 10 = 140. Value
+            // With n characters this is CharacterWidth * n + (n - 1) * Spacing. For
+            // example, three characters 30 wide with spacing 10 give 30 * 3 + 2 * 10 = 110. Value
             // must not be null. An empty string gives -Spacing, which Math.Max raises to 10.
-            double w = (CharacterWidth + Spacing) * Value.Length + (Value.Length - 1) * Spacing;
+            double w = CharacterWidth * Value.Length + (Value.Length - 1) * Spacing;
             Canvas.Width = Math.Max(10, w);
             Canvas.Height = CharacterHeight;
             // Draw each character in the value

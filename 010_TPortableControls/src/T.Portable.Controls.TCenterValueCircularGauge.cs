@@ -866,7 +866,7 @@ namespace T.Portable.Controls
             set { this.RimThicknessLink = value; }
         }
 
-        [System.ComponentModel.DefaultValue(typeof(SolidColorBrush), "#FFC1C1C1")]
+        [System.ComponentModel.DefaultValue(typeof(SolidColorBrush), "#FF39B2C6")]
         public Brush RimStroke
         {
             get
@@ -1236,10 +1236,11 @@ namespace T.Portable.Controls
         }
 
         /// <summary>
-        /// Releases the ten link references created in StartRuntime.
+        /// Releases the ten link references created in StartRuntime and the theme handler.
         /// </summary>
         public void Dispose()
         {
+            W.RuntimeThemeChanged -= WK_RuntimeThemeChanged;
             W.Dispose(ref headerRun);
             W.Dispose(ref minValueRun);
             W.Dispose(ref maxValueRun);
@@ -1327,8 +1328,6 @@ namespace T.Portable.Controls
                         gAnnotationTextBlock.Text = gScale.Pointers[0].Value.ToString("N2");
                     else
                         gAnnotationTextBlock.Text = TConvert.ToString(value);
-
-                    gPointerRange.EndValue = gScale.Pointers[0].Value;
                 }
 
                 //Need this to prevent Exception
@@ -1336,6 +1335,10 @@ namespace T.Portable.Controls
                     gScale.Pointers[0].Value = gScale.StartValue;
                 if (gScale.Pointers[0].Value > gScale.EndValue)
                     gScale.Pointers[0].Value = gScale.EndValue;
+
+                // The value bar ends at the clamped value.
+                if (linkedValueRun != null)
+                    gPointerRange.EndValue = gScale.Pointers[0].Value;
 
                 // Each linked band end is also written as the next band's start, so the five bands
                 // stay contiguous. Range1 always starts at the current scale start, which is why

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -219,6 +220,25 @@ namespace T.Portable.Tests
             {
                 WK.IsDesignMode = false;
             }
+        }
+
+        [Fact]
+        public void DisposedGaugesNoLongerFollowTheTheme()
+        {
+            var gauges = new UserControl[] { new TCircularGauge(), new TRangeCircularGauge(), new TSemiCircleCircularGauge(), new TArcPointerCircularGauge(), new TCenterValueCircularGauge(), new TCompass() };
+            var white = new SolidColorBrush(Colors.White);
+            foreach (var gauge in gauges)
+            {
+                ((IPortableControl)gauge).EndInit();
+                ((IPortableControl)gauge).StartRuntime();
+                ((System.IDisposable)gauge).Dispose();
+                foreach (TextBlock text in ((Grid)gauge.Content).Children.OfType<TextBlock>()) text.Foreground = white;
+            }
+
+            WK.ChangeRuntimeTheme();
+
+            foreach (var gauge in gauges)
+                Assert.All(((Grid)gauge.Content).Children.OfType<TextBlock>(), text => Assert.Same(white, text.Foreground));
         }
     }
 }

@@ -414,6 +414,7 @@ namespace T.Portable.Controls;
             // Both references are released. The control stays on screen without live updates.
             Wpf.WK.Dispose(ref headerRun);
             Wpf.WK.Dispose(ref linkedValueRun);
+            Wpf.WK.RuntimeThemeChanged -= WK_RuntimeThemeChanged;
         }
 
         public async Task HandleTagEvent()

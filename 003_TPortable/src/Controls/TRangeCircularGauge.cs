@@ -1882,7 +1882,7 @@ namespace T.Portable.Controls
             }
         }
 
-        [DefaultValue(typeof(SolidColorBrush), "#FFC1C1C1")]
+        [DefaultValue(typeof(SolidColorBrush), "#FF39B2C6")]
         public Brush RimStroke
         {
             get

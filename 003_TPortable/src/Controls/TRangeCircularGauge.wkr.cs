@@ -106,10 +106,11 @@ namespace T.Portable.Controls
         }
 
         /// <summary>
-        /// Releases every reference that StartRuntime created.
+        /// Releases every reference that StartRuntime created, and the theme handler.
         /// </summary>
         public void Dispose()
         {
+            WK.RuntimeThemeChanged -= WK_RuntimeThemeChanged;
             WK.Dispose(ref headerRun);
             WK.Dispose(ref minValueRun);
             WK.Dispose(ref maxValueRun);
