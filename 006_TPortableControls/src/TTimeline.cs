@@ -511,16 +511,11 @@ namespace T.Portable.Controls
                 row[Col.Extra4] = "";
                 row[Col.Extra5] = "";
 
-                // Duration is the cumulative offset in milliseconds divided by 60 until it is 60
-                // or less. For a one-hour window the first row gets 180,000 ms, then 3,000, then
-                // 50 minutes.
+                // Duration is one step in minutes, so each row ends where the next starts. For a
+                // one-hour window each row gets 180,000 ms, that is 3 minutes.
                 actualInterval = (dblInterval / numberOfMocks) * (i + 1);
 
-                var nextActualInterval = actualInterval;
-                while (nextActualInterval > 60)
-                {
-                    nextActualInterval = nextActualInterval / 60;
-                }
+                var nextActualInterval = (dblInterval / numberOfMocks) / 60000;
 
                 row[Col.Duration] = nextActualInterval;
                 // Next(1, 4) yields states 1 to 3 only.
@@ -1470,7 +1465,7 @@ namespace T.Portable.Controls
                     }
 
                     // With no configured mapping, each fixed field reads the source column of the
-                    // same name.
+                    // same name; an additional data column only when the source has it.
                     if (mColumnSet == null ||
                         mColumnSet != null && mColumnSet.Count == 0)
                     {
@@ -1483,11 +1478,11 @@ namespace T.Portable.Controls
                         mColumnSet.Add(new ColumnData { ColumnName = Col.Duration, FieldName = Col.Duration });
                         mColumnSet.Add(new ColumnData { ColumnName = Col.State, FieldName = Col.State });
                         mColumnSet.Add(new ColumnData { ColumnName = Col.Reason, FieldName = Col.Reason });
-                        mColumnSet.Add(new ColumnData { ColumnName = Col.Extra1, FieldName = Col.Extra1 });
-                        mColumnSet.Add(new ColumnData { ColumnName = Col.Extra2, FieldName = Col.Extra2 });
-                        mColumnSet.Add(new ColumnData { ColumnName = Col.Extra3, FieldName = Col.Extra3 });
-                        mColumnSet.Add(new ColumnData { ColumnName = Col.Extra4, FieldName = Col.Extra4 });
-                        mColumnSet.Add(new ColumnData { ColumnName = Col.Extra5, FieldName = Col.Extra5 });
+                        if (dtSource?.Columns.Contains(Col.Extra1) == true) mColumnSet.Add(new ColumnData { ColumnName = Col.Extra1, FieldName = Col.Extra1 });
+                        if (dtSource?.Columns.Contains(Col.Extra2) == true) mColumnSet.Add(new ColumnData { ColumnName = Col.Extra2, FieldName = Col.Extra2 });
+                        if (dtSource?.Columns.Contains(Col.Extra3) == true) mColumnSet.Add(new ColumnData { ColumnName = Col.Extra3, FieldName = Col.Extra3 });
+                        if (dtSource?.Columns.Contains(Col.Extra4) == true) mColumnSet.Add(new ColumnData { ColumnName = Col.Extra4, FieldName = Col.Extra4 });
+                        if (dtSource?.Columns.Contains(Col.Extra5) == true) mColumnSet.Add(new ColumnData { ColumnName = Col.Extra5, FieldName = Col.Extra5 });
                     }
 
                     GenerateDataTable(dtSource, mColumnSet);

@@ -23,6 +23,11 @@ var ej = (typeof ej !== 'undefined') ? ej : (function () {
             this.element = selector;
             this.refresh();
         };
+        // Leaves its element and the page.
+        Component.prototype.destroy = function () {
+            instances.splice(instances.indexOf(this), 1);
+            this.element = undefined;
+        };
         Component.prototype.refresh = function () {
             render(this);
             Object.defineProperty(this, 'renderedState', { value: snapshot(this), writable: true, configurable: true, enumerable: false });

@@ -131,6 +131,18 @@ namespace T.Portable.Tests
 
             Host.Tag("Docs.Manual", "  ");
             Assert.Equal("http://localhost/docs/wiring.pdf", Host.Text(viewer, "documentPath"));
+
+            Interop.ExecuteJavaScript("window.location.href = 'http://localhost/app/display.html?page=2#top'");
+            try
+            {
+                control = Host.Start(new TPdfViewer { LinkedValue = "@Docs.Manual" });
+                viewer = Host.Ej2(((Grid)((Grid)control.Content).Children[0]).Children[0]);
+                Assert.Equal("http://localhost/app/Libraries/ej2/dist/ej2-pdfviewer-lib", Host.Text(viewer, "resourceUrl"));
+            }
+            finally
+            {
+                Interop.ExecuteJavaScript("window.location.href = $0", Interop.PageAddress);
+            }
         }
 
         [Fact]

@@ -122,6 +122,21 @@ namespace T.Portable.Tests
         }
 
         [Fact]
+        public void ATableOfTheFourCoreColumnsAloneIsDrawn()
+        {
+            var table = new DataTable();
+            foreach (string column in new[] { "StartTime", "Duration", "State", "Reason" })
+                table.Columns.Add(column);
+            table.Rows.Add("2026-12-14 10:00", 60, 1, "Running");
+            Host.Tag("Core.From", "2026-12-14 10:00");
+            Host.Tag("Core.To", "2026-12-14 11:00");
+            Host.Tag("Core.Events", table);
+
+            var timeline = Host.Start(new TTimeline { LinkedValue = "@Core.Events", StartDateTime = "@Core.From", EndDateTime = "@Core.To" });
+            Assert.Equal(new double[] { 60 }, Minutes(timeline));
+        }
+
+        [Fact]
         public void ALastRowCrossingTheWindowEndIsClipped()
         {
             Assert.Equal(new double[] { 20, 40 }, Minutes(Timeline(new TTimeline(), ("10:00", 20, 1, "Running"), ("10:20", 90, 2, "Setup"))));

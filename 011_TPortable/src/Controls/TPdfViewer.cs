@@ -119,6 +119,7 @@ namespace T.Portable.Controls
 
                 if(pdfViewer != null)
                 {
+                    pdfViewer.Dispose();
                     pdfViewer = null;
                 }
             }
@@ -135,6 +136,7 @@ namespace T.Portable.Controls
             if (WK.IsDesignMode) return;
 
             //create control
+            this.pdfViewer?.Dispose();
             this.pdfViewer = new PdfViewerControl();
             this.pdfViewer.Loaded += PdfViewer_Loaded;
 
@@ -214,6 +216,7 @@ namespace T.Portable.Controls
                 CreateControlAndAddToGrid();
 
                 //update link var
+                WK.Dispose(ref linkedValurRun);
                 linkedValurRun = ObjectReference.ParseString(WK.UntokenizeObjectName(_linkedValue.Trim()));
                 // While a report is updating, no change event is registered on the linked value.
                 // The handler then runs only through the execute list below.

@@ -27,7 +27,7 @@ namespace T.Portable.Components.Maps
         private string centerPosLatitude = "0.0";
         private string centerPosLongitude = "0.0";
         private bool enableZoom = true;
-        private double zoomFactor = 1.0;
+        private double zoomFactor = 3.0;
         private string geoJson = "";
 
         private string layerType = "OSM";
@@ -177,9 +177,7 @@ namespace T.Portable.Components.Maps
                     return;
                 }
 
-                // The backing field starts at 1.0, but OnLoaded creates the map with a fixed
-                // zoomFactor of 3 and never reads this field. So this value only takes effect when
-                // it is set after loading.
+                // Before loading, the value is kept for OnLoaded, which creates the map with it.
                 Interop.ExecuteJavaScript("$0.zoomSettings.zoomFactor = $1", mapObj, zoomFactor);
             }
         }
@@ -422,13 +420,17 @@ namespace T.Portable.Components.Maps
         #region Event Handlers
 
         /// <summary>
-        /// If this handler runs more than once, it creates another map and overwrites mapObj;
-        /// nothing here guards against that.
+        /// If this handler runs more than once, the map built before is destroyed and another
+        /// takes its place in mapObj.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             try
             {
+                if (mapObj != null)
+                {
+                    Interop.ExecuteJavaScript("$0.destroy()", mapObj);
+                }
                 object canvasDom = Interop.GetDiv(this);
                 // The element id is read so appendTo can find the element with an id selector.
                 string canvasId = TConvert.ToString(Interop.ExecuteJavaScript("$0.id", canvasDom));
@@ -444,7 +446,7 @@ namespace T.Portable.Components.Maps
                         pinchZooming: true,
                         zoomOnClick: false,
                         doubleClickZoom: true,
-                        zoomFactor: 3,
+                        zoomFactor: $10,
                         toolbarSettings: { buttonSettings: { toolbarItems: ['Zoom', 'ZoomIn', 'ZoomOut', 'Pan', 'Reset'], } }
                     },
 
@@ -489,7 +491,7 @@ namespace T.Portable.Components.Maps
                             },
                         }],
                     }],
-                })", headerText, EnableZoom, CenterPosLatitude, CenterPosLongitude, layerType, urlTemplate, EnableMarker, MarkerHeight, MarkerWidth, EnableTooltip);
+                })", headerText, EnableZoom, CenterPosLatitude, CenterPosLongitude, layerType, urlTemplate, EnableMarker, MarkerHeight, MarkerWidth, EnableTooltip, zoomFactor);
 
                 // The handlers are attached after construction and before appendTo, so they are in
                 // place when the map first renders.

@@ -39,15 +39,17 @@ namespace T.Portable.Components.Containers
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            // A viewer from an earlier load is destroyed before the new one is built.
+            Dispose();
             var div = Interop.GetDiv(this);
 
             var id = TConvert.ToString((Interop.ExecuteJavaScript("$0.id", div)));
             var parent = Interop.ExecuteJavaScript("$0.parentNode", div);
 
-            // The resource path is appended to the page address as it stands, so the viewer's
-            // library files resolve under the page's own folder.
+            // The resource path is resolved against the page address, so the viewer's library
+            // files resolve under the page's own folder whatever file, query or hash it ends with.
             string root = TConvert.ToString(Interop.ExecuteJavaScript("window.location.href")) ?? "";
-            root += "Libraries/ej2/dist/ej2-pdfviewer-lib";
+            root = new Uri(new Uri(root), "Libraries/ej2/dist/ej2-pdfviewer-lib").ToString();
 
             pdfViewerControl = Interop.ExecuteJavaScript(
             "new ej.pdfviewer.PdfViewer({\r\n                resourceUrl: $0,\r\n                documentPath: $1,\r\n            })", root, url);
@@ -62,7 +64,9 @@ namespace T.Portable.Components.Containers
 
         public void Dispose()
         {
-
+            if (pdfViewerControl != null)
+                Interop.ExecuteJavaScript("$0.destroy()", pdfViewerControl);
+            pdfViewerControl = null;
         }
     }
 }
