@@ -23,7 +23,7 @@ namespace T.Portable.Controls;
 
         public void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = "")
         {
-            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         #region Properties's Implementation
@@ -119,18 +119,18 @@ namespace T.Portable.Controls;
                     {
                         // The value is clamped to the scale, 0..8 by default. For example, 11
                         // becomes 8.
-                        var svalue = T.Library.TConvert.ToDouble(value);
-                        svalue = Math.Min(svalue, gScale.EndValue);
-                        svalue = Math.Max(svalue, gScale.StartValue);
-                        var increment = (gScale.EndValue - gScale.StartValue) / 2;
-                        gScale.Pointers[0].Value = svalue;
+                        var heading = TConvert.ToDouble(value);
+                        heading = Math.Min(heading, gScale.EndValue);
+                        heading = Math.Max(heading, gScale.StartValue);
+                        var halfRange = (gScale.EndValue - gScale.StartValue) / 2;
+                        gScale.Pointers[0].Value = heading;
 
                         // The threshold 4 is half of the default 0..8 range. For example, 1 gives
                         // an opposite of 5, and 6 gives 2.
-                        if (svalue < 4)
-                            gScale.Pointers[1].Value = increment + svalue;
+                        if (heading < 4)
+                            gScale.Pointers[1].Value = halfRange + heading;
                         else
-                            gScale.Pointers[1].Value = svalue - increment;
+                            gScale.Pointers[1].Value = heading - halfRange;
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace T.Portable.Controls;
                 Length = 5,
             };
 
-            var mayorTicks = new MajorTickSetting
+            var majorTicks = new MajorTickSetting
             {
                 StrokeThickness = 2,
                 Offset = 1,
@@ -257,13 +257,13 @@ namespace T.Portable.Controls;
                 RangePosition = RangePosition.Outside,
                 MinorTicksPerInterval = 1,
                 MinorTickSettings = minorTicks,
-                MajorTickSettings = mayorTicks,
+                MajorTickSettings = majorTicks,
             };
 
             var pointers = new CircularPointerCollection();
             // This pointer must be added first. LinkedValue and HandleTagEvent address the heading
             // as Pointers[0].
-            var pointer1 = new CircularPointer()
+            var headingPointer = new CircularPointer()
             {
                 PointerType = PointerType.NeedlePointer,
                 Value = 7,
@@ -274,7 +274,7 @@ namespace T.Portable.Controls;
                 NeedleLengthFactor = .5
             };
             // The start values 7 and 3 are already 4 apart, like a live heading and its opposite.
-            var pointer2 = new CircularPointer()
+            var oppositePointer = new CircularPointer()
             {
                 PointerType = PointerType.NeedlePointer,
                 NeedlePointerType = NeedlePointerType.Triangle,
@@ -286,8 +286,8 @@ namespace T.Portable.Controls;
                 Value = 3
             };
 
-            pointers.Add(pointer1);
-            pointers.Add(pointer2);
+            pointers.Add(headingPointer);
+            pointers.Add(oppositePointer);
             gScale.Pointers = pointers;
 
             gauge = new SfCircularGauge
@@ -429,21 +429,21 @@ namespace T.Portable.Controls;
                 if (linkedValueRun != null)
                 {
                     // Values outside 0..8 are clamped. For example, -3 becomes 0.
-                    var svalue = TK.To<double>(await linkedValueRun.GetValueAsync());
+                    var heading = TK.To<double>(await linkedValueRun.GetValueAsync());
 
-                    svalue = Math.Min(svalue, gScale.EndValue);
-                    svalue = Math.Max(svalue, gScale.StartValue);
+                    heading = Math.Min(heading, gScale.EndValue);
+                    heading = Math.Max(heading, gScale.StartValue);
 
-                    gScale.Pointers[0].Value = svalue;
-                    double lowerLimit = 0; 
+                    gScale.Pointers[0].Value = heading;
+                    double lowerLimit = 0;
                     // The half range is fixed at (8 - 0) / 2 = 4 and does not read the scale
                     // bounds. For example, 2.5 gives an opposite of 6.5, and 5 gives 1.
-                    var upperLimit = (8 - lowerLimit) / 2;
+                    var halfRange = (8 - lowerLimit) / 2;
 
-                    if (svalue < upperLimit)
-                        gScale.Pointers[1].Value = svalue + upperLimit;
+                    if (heading < halfRange)
+                        gScale.Pointers[1].Value = heading + halfRange;
                     else
-                        gScale.Pointers[1].Value = svalue - upperLimit;
+                        gScale.Pointers[1].Value = heading - halfRange;
                 }
             }
             catch (System.Exception ex)
