@@ -27,7 +27,7 @@ namespace T.Portable.Controls
         readonly CircularPointer gPointer;
         readonly CircularPointer gPointer2;
         int labelsCreated = 0;
-        double majorTicksQuantityDouble = 11;
+        double majorTicksQuantity = 11;
 
         Grid mainGrid;
 
@@ -253,8 +253,8 @@ namespace T.Portable.Controls
                         gScale.StartValue = minValue;
 
 
-                        Double majorTicks = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantityDouble - 1);
-                        gScale.Interval = RoundDown(majorTicks, 3);
+                        double interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
+                        gScale.Interval = RoundDown(interval, 3);
                     }
 
                     // Label counters reset on every change, literal or not, so the gauge rebuilds
@@ -320,8 +320,8 @@ namespace T.Portable.Controls
                         }
 
 
-                        Double majorTicks = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantityDouble - 1);
-                        gScale.Interval = RoundDown(majorTicks, 3);
+                        double interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
+                        gScale.Interval = RoundDown(interval, 3);
                     }
 
 
@@ -599,22 +599,22 @@ namespace T.Portable.Controls
                     if (gScale != null)
                     {
                         double startValue = gScale.StartValue;
-                        double EndValue = gScale.EndValue;
+                        double endValue = gScale.EndValue;
 
-                        double value2 = TConvert.ToDouble(value);
+                        double quantity = TConvert.ToDouble(value);
                         // Counts of two or less become 2, which keeps the divisor (count - 1) at
                         // least 1.
-                        if (value2 <= 2)
+                        if (quantity <= 2)
                         {
-                            value2 = 2;
+                            quantity = 2;
                         }
 
-                        majorTicksQuantityDouble = value2;
+                        majorTicksQuantity = quantity;
 
                         // The interval is derived from the current scale limits, e.g. 0..100 with
                         // 4 ticks gives 100 / 3 = 33.333 after rounding down.
-                        Double majorTicks = (EndValue - startValue) / (value2 - 1);
-                        gScale.Interval = RoundDown(majorTicks, 3);
+                        double interval = (endValue - startValue) / (quantity - 1);
+                        gScale.Interval = RoundDown(interval, 3);
                     }
                 }
 
@@ -623,7 +623,7 @@ namespace T.Portable.Controls
                 labelsCreated = 0;
                 Gauge.LabelsCreated = 0;
 
-                Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantityDouble);
+                Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantity);
             }
         }
 
@@ -795,13 +795,13 @@ namespace T.Portable.Controls
             gauge.MainScale = gScale;
 
 
-            majorTicksQuantityDouble = 11;
+            majorTicksQuantity = 11;
 
             // Default spacing is (100 - 0) / (11 - 1) = 10.
-            Double majorTicks = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantityDouble - 1);
-            gScale.Interval = RoundDown(majorTicks, 3);
+            double interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
+            gScale.Interval = RoundDown(interval, 3);
 
-            Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantityDouble);
+            Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantity);
 
             UpdateGridContent();
 
@@ -1083,23 +1083,23 @@ namespace T.Portable.Controls
 
                 if (majorTicksQuantityRun != null)
                 {
-                    var valueTemp = TK.To<double>(await majorTicksQuantityRun.GetValueAsync());
+                    var quantity = TK.To<double>(await majorTicksQuantityRun.GetValueAsync());
                     // Counts of 15 or more fall back to 10, not to 14, so a count of 20 draws 10
                     // major ticks.
-                    valueTemp = valueTemp >= 15 ? 10 : valueTemp;
+                    quantity = quantity >= 15 ? 10 : quantity;
 
                     // At least two major ticks keep the divisor (count - 1) at one or more. For
                     // 0..100 with 11 ticks the interval is 100 / 10 = 10.
-                    if (valueTemp <= 2)
+                    if (quantity <= 2)
                     {
-                        valueTemp = 2;
+                        quantity = 2;
                     }
 
-                    majorTicksQuantityDouble = valueTemp;
+                    majorTicksQuantity = quantity;
 
-                    Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantityDouble);
-                    Double majorTicks = (gScale.EndValue - gScale.StartValue) / (valueTemp - 1);
-                    gScale.Interval = RoundDown(majorTicks, 3);
+                    Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantity);
+                    double interval = (gScale.EndValue - gScale.StartValue) / (quantity - 1);
+                    gScale.Interval = RoundDown(interval, 3);
                 }
 
                 if (minorTicksPerIntervalRun != null)
@@ -1176,8 +1176,7 @@ namespace T.Portable.Controls
         {
             if (HasStaticHeader)
             {
-                var eft = T.Toolkit.eFieldTypeTk.HeaderOrFootText;
-                WK.GetStrings(replaceControl, _headerLink, eft);
+                WK.GetStrings(replaceControl, _headerLink, T.Toolkit.eFieldTypeTk.HeaderOrFootText);
             }
         }
 
@@ -1185,8 +1184,7 @@ namespace T.Portable.Controls
         {
             if (HasStaticHeader)
             {
-                var eft = T.Toolkit.eFieldTypeTk.HeaderOrFootText;
-                WK.ApplyStrings(replaceControl, ref _headerLink, eft);
+                WK.ApplyStrings(replaceControl, ref _headerLink, T.Toolkit.eFieldTypeTk.HeaderOrFootText);
             }
         }
 
@@ -1320,12 +1318,12 @@ namespace T.Portable.Controls
             mainGrid.Children.Clear();
             mainGrid.RowDefinitions.Clear();
 
-            var rowHeightTypeA = GridUnitType.Auto;
-            var rowHeightTypeB = GridUnitType.Star;
+            var firstRowHeight = GridUnitType.Auto;
+            var secondRowHeight = GridUnitType.Star;
 
             var gaugeRowIndex = 0;
-            var labelRowIndex = 1;
-            var labelAlignment = HorizontalAlignment.Center;
+            var headerRowIndex = 1;
+            var headerHorizontalAlignment = HorizontalAlignment.Center;
 
             // Top and HAlign values put the header in an auto-height row 0 above a star-height
             // gauge. Bottom and VAlign values reverse that. Any other value keeps the initial
@@ -1336,21 +1334,21 @@ namespace T.Portable.Controls
                 case TK.eTkHeaderAlignment.HAlignLeft:
                 case TK.eTkHeaderAlignment.HAlignRight:
                     gaugeRowIndex = 1;
-                    labelRowIndex = 0;
+                    headerRowIndex = 0;
 
-                    rowHeightTypeA = GridUnitType.Auto;
-                    rowHeightTypeB = GridUnitType.Star;
+                    firstRowHeight = GridUnitType.Auto;
+                    secondRowHeight = GridUnitType.Star;
 
-                    labelAlignment = HorizontalAlignment.Center;
+                    headerHorizontalAlignment = HorizontalAlignment.Center;
 
                     if (HeaderAlignment == TK.eTkHeaderAlignment.HAlignLeft)
                     {
-                        labelAlignment = HorizontalAlignment.Left;
+                        headerHorizontalAlignment = HorizontalAlignment.Left;
                     }
 
                     if (HeaderAlignment == TK.eTkHeaderAlignment.HAlignRight)
                     {
-                        labelAlignment = HorizontalAlignment.Right;
+                        headerHorizontalAlignment = HorizontalAlignment.Right;
                     }
 
                     break;
@@ -1359,33 +1357,33 @@ namespace T.Portable.Controls
                 case TK.eTkHeaderAlignment.VAlignLeft:
                 case TK.eTkHeaderAlignment.VAlignRight:
                     gaugeRowIndex = 0;
-                    labelRowIndex = 1;
-                    labelAlignment = HorizontalAlignment.Center;
+                    headerRowIndex = 1;
+                    headerHorizontalAlignment = HorizontalAlignment.Center;
 
-                    rowHeightTypeA = GridUnitType.Star;
-                    rowHeightTypeB = GridUnitType.Auto;
+                    firstRowHeight = GridUnitType.Star;
+                    secondRowHeight = GridUnitType.Auto;
 
                     if (HeaderAlignment == TK.eTkHeaderAlignment.VAlignLeft)
                     {
-                        labelAlignment = HorizontalAlignment.Left;
+                        headerHorizontalAlignment = HorizontalAlignment.Left;
                     }
 
                     if (HeaderAlignment == TK.eTkHeaderAlignment.VAlignRight)
                     {
-                        labelAlignment = HorizontalAlignment.Right;
+                        headerHorizontalAlignment = HorizontalAlignment.Right;
                     }
                     break;
             }
 
-            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, rowHeightTypeA) });
-            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, rowHeightTypeB) });
+            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, firstRowHeight) });
+            mainGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, secondRowHeight) });
 
             mainGrid.Children.Add(gauge);
             Grid.SetRow(gauge, gaugeRowIndex);
 
             mainGrid.Children.Add(gHeader);
-            Grid.SetRow(gHeader, labelRowIndex);
-            gHeader.HorizontalAlignment = labelAlignment;
+            Grid.SetRow(gHeader, headerRowIndex);
+            gHeader.HorizontalAlignment = headerHorizontalAlignment;
 
             Content = mainGrid;
         }
@@ -1401,7 +1399,7 @@ namespace T.Portable.Controls
                 return false;
             }
 
-            // linhas seguintes verificam se o número é static
+            // The following lines decide whether the value is static.
             if (value.Contains("@") || (value.Contains("{") && value.Contains("}")))
             {
                 return false;
