@@ -152,8 +152,6 @@ namespace T.Portable.Controls
 
         #endregion Labels & Tokens
 
-        // Grid/TextBlock implementation
-
         #region OnSave
 
         public void OnSave(int displayId, object el)
@@ -195,40 +193,40 @@ namespace T.Portable.Controls
             mainGrid.Children.Clear();
             mainGrid.RowDefinitions.Clear();
 
-            GridUnitType gType1 = GridUnitType.Auto, gType2 = GridUnitType.Star;
-            int row1 = 1, row2 = 0;
-            HorizontalAlignment hor = HorizontalAlignment.Center;
+            GridUnitType firstRowHeight = GridUnitType.Auto, secondRowHeight = GridUnitType.Star;
+            int headerRow = 1, gaugeRow = 0;
+            HorizontalAlignment headerHorizontalAlignment = HorizontalAlignment.Center;
             switch (HeaderAlignment)
             {
                 case TK.eTkHeaderAlignment.Top:
                 case TK.eTkHeaderAlignment.TopLeft:
                 case TK.eTkHeaderAlignment.TopRight:
-                    row1 = 0; row2 = 1;
-                    gType1 = GridUnitType.Auto; gType2 = GridUnitType.Star;
-                    hor = HorizontalAlignment.Center;
-                    if (HeaderAlignment == TK.eTkHeaderAlignment.TopLeft) hor = HorizontalAlignment.Left;
-                    if (HeaderAlignment == TK.eTkHeaderAlignment.TopRight) hor = HorizontalAlignment.Right;
+                    headerRow = 0; gaugeRow = 1;
+                    firstRowHeight = GridUnitType.Auto; secondRowHeight = GridUnitType.Star;
+                    headerHorizontalAlignment = HorizontalAlignment.Center;
+                    if (HeaderAlignment == TK.eTkHeaderAlignment.TopLeft) headerHorizontalAlignment = HorizontalAlignment.Left;
+                    if (HeaderAlignment == TK.eTkHeaderAlignment.TopRight) headerHorizontalAlignment = HorizontalAlignment.Right;
                     break;
                 case TK.eTkHeaderAlignment.Bottom:
                 case TK.eTkHeaderAlignment.BottomLeft:
                 case TK.eTkHeaderAlignment.BottomRight:
-                    row1 = 1; row2 = 0;
-                    hor = HorizontalAlignment.Center;
-                    gType1 = GridUnitType.Star; gType2 = GridUnitType.Auto;
-                    if (HeaderAlignment == TK.eTkHeaderAlignment.BottomLeft) hor = HorizontalAlignment.Left;
-                    if (HeaderAlignment == TK.eTkHeaderAlignment.BottomRight) hor = HorizontalAlignment.Right;
+                    headerRow = 1; gaugeRow = 0;
+                    headerHorizontalAlignment = HorizontalAlignment.Center;
+                    firstRowHeight = GridUnitType.Star; secondRowHeight = GridUnitType.Auto;
+                    if (HeaderAlignment == TK.eTkHeaderAlignment.BottomLeft) headerHorizontalAlignment = HorizontalAlignment.Left;
+                    if (HeaderAlignment == TK.eTkHeaderAlignment.BottomRight) headerHorizontalAlignment = HorizontalAlignment.Right;
                     break;
             }
 
-            mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, gType1) });
-            mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, gType2) });
+            mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, firstRowHeight) });
+            mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, secondRowHeight) });
 
             mainGrid.Children.Add(gauge);
-            Grid.SetRow(gauge, row2);
+            Grid.SetRow(gauge, gaugeRow);
 
             mainGrid.Children.Add(gHeader);
-            Grid.SetRow(gHeader, row1);
-            gHeader.HorizontalAlignment = hor;
+            Grid.SetRow(gHeader, headerRow);
+            gHeader.HorizontalAlignment = headerHorizontalAlignment;
 
             this.Content = mainGrid;
         }

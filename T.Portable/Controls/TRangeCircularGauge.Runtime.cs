@@ -203,7 +203,7 @@ namespace T.Portable.Controls
 
                 Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantity);
 
-                var interval = (gScale.EndValue - gScale.StartValue) / ((double)(majorTicksQuantity - 1));
+                var interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
 
                 gScale.Interval = RoundDown(interval, 3);
 

@@ -276,27 +276,25 @@ namespace T.Portable.Controls
             }
         }
 
-        string _HeaderFontFamily = "Segoe UI";
+        string _headerFontFamily = "Segoe UI";
 
         [DefaultValue(typeof(FontFamily), "Segoe UI")]
         public string HeaderFontFamily
         {
             get
             {
-                return _HeaderFontFamily;
+                return _headerFontFamily;
             }
             set
             {
-                if (_HeaderFontFamily != value)
+                if (_headerFontFamily != value)
                 {
-                    _HeaderFontFamily = value;
-                    gHeader.FontFamily = new FontFamily(_HeaderFontFamily);
+                    _headerFontFamily = value;
+                    gHeader.FontFamily = new FontFamily(_headerFontFamily);
                     NotifyPropertyChanged("HeaderFontFamily");
                 }
             }
         }
-
-        double __HeaderFontSize = 12;
 
         [DefaultValue(12)]
         public double HeaderFontSize
@@ -489,7 +487,7 @@ namespace T.Portable.Controls
             }
         }
 
-        //scale interval is ticks quantity in this control - in WPF it os an actual scale interval
+        //scale interval is ticks quantity in this control - in WPF it is an actual scale interval
         private double scaleInterval = 10;
 
         /// <summary>
@@ -515,12 +513,12 @@ namespace T.Portable.Controls
                 if (Scale == null)
                     return;
 
-                double startvalue = Scale.StartValue;
-                double endvalue = Scale.EndValue;
+                double startValue = Scale.StartValue;
+                double endValue = Scale.EndValue;
 
                 // This local hides the field. The clamp below changes only the tick count used
                 // here, and the getter still returns the value exactly as it was set.
-                double scaleInterval = TConvert.ToDouble(this.scaleInterval);
+                double scaleInterval = this.scaleInterval;
 
                 // Fewer than two ticks would make the divisor scaleInterval - 1 zero or negative.
                 // One and below are therefore raised to two, which puts ticks only at the two ends
@@ -532,9 +530,9 @@ namespace T.Portable.Controls
 
                 majorTicksQuantity = scaleInterval;
 
-                double interval2 = (endvalue - startvalue) / ((double)(scaleInterval - 1));
+                double interval = (endValue - startValue) / (scaleInterval - 1);
 
-                Scale.Interval = RoundDown(interval2, 3);
+                Scale.Interval = RoundDown(interval, 3);
 
                 // Both label counters go back to zero so the gauge builds its labels again for the
                 // new tick count. LabelsQuantity is updated to match.
@@ -674,9 +672,9 @@ namespace T.Portable.Controls
 
                     double val = TConvert.ToDouble(value);
                     gScale.StartValue = val;
-                    double interval2 = (gScale.EndValue - gScale.StartValue) / ((double)(majorTicksQuantity - 1));
+                    double interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
 
-                    gScale.Interval = RoundDown(interval2, 3);
+                    gScale.Interval = RoundDown(interval, 3);
 
                     labelsCreated = 0;
                     gauge.LabelsCreated = 0;
@@ -738,9 +736,9 @@ namespace T.Portable.Controls
                         gPointer2.Value = targetVal;
                     }
 
-                    double interval2 = (gScale.EndValue - gScale.StartValue) / ((double)(majorTicksQuantity - 1));
+                    double interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
 
-                    gScale.Interval = RoundDown(interval2, 3);
+                    gScale.Interval = RoundDown(interval, 3);
 
                     labelsCreated = 0;
                     gauge.LabelsCreated = 0;
@@ -782,8 +780,7 @@ namespace T.Portable.Controls
             {
                 // The scale receives the angle before the change check. Assigning the same angle
                 // again therefore still reapplies it to the scale, but raises no notification.
-                double startAngle = TConvert.ToDouble(value);
-                gScale.StartAngle = startAngle;
+                gScale.StartAngle = value;
                 if (_startAngle != value)
                 {
                     _startAngle = value;
@@ -806,8 +803,7 @@ namespace T.Portable.Controls
             // different values.
             set
             {
-                double sweepAngle = TConvert.ToDouble(value);
-                gScale.SweepAngle = sweepAngle;
+                gScale.SweepAngle = value;
                 if (_sweepAngle != value)
                 {
                     _sweepAngle = value;
@@ -828,7 +824,6 @@ namespace T.Portable.Controls
             }
         }
         //html5 only
-        double endAngle;
         public double EndAngle
         {
             // Converts an end angle into a sweep measured from the current StartAngle, so
@@ -837,11 +832,11 @@ namespace T.Portable.Controls
             // property keeps its own stored value.
             set
             {
-                double val = TConvert.ToDouble(value);
-                if (StartAngle > val)
-                    val += 360;
+                double endAngle = value;
+                if (StartAngle > endAngle)
+                    endAngle += 360;
 
-                gScale.SweepAngle = val - StartAngle;
+                gScale.SweepAngle = endAngle - StartAngle;
             }
         }
 
@@ -1198,7 +1193,7 @@ namespace T.Portable.Controls
             }
         }
 
-        //deprected - unused
+        //deprecated - unused
         public int _roundedCorner1 = 0;
 
         [DefaultValue(0)]
@@ -1650,7 +1645,7 @@ namespace T.Portable.Controls
             }
         }
 
-        //deprectaed - unused
+        //deprecated - unused
         public int _roundedCorner4 = 0;
 
         [DefaultValue(0)]
@@ -1799,7 +1794,7 @@ namespace T.Portable.Controls
             }
         }
 
-        //deprectaed - unused
+        //deprecated - unused
         public int _roundedCorner5 = 0;
 
         [DefaultValue(0)]
@@ -1963,7 +1958,7 @@ namespace T.Portable.Controls
         {
             set { }
         }
-        //deprected
+        //deprecated
         public Brush LabelStroke
         {
             set { }
@@ -2241,9 +2236,9 @@ namespace T.Portable.Controls
 
             // Eleven ticks over 0..100 give an interval of (100 - 0) / 10 = 10.
             majorTicksQuantity = 11;
-            double interval2 = (gScale.EndValue - gScale.StartValue) / ((double)(majorTicksQuantity - 1));
+            double interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
 
-            gScale.Interval = RoundDown(interval2, 3);
+            gScale.Interval = RoundDown(interval, 3);
 
             gauge = new SfCircularGauge
             {
@@ -2367,11 +2362,11 @@ namespace T.Portable.Controls
             if (gauge == null)
                 return;
 
-            Brush Foreground = WK.GetBrush(WK.eThemeColor.Foreground) as Brush;
+            Brush foreground = WK.GetBrush(WK.eThemeColor.Foreground) as Brush;
 
-            gHeader.Foreground = Foreground;
-            gScale.LabelStroke = Foreground;
-            gPointer.NeedlePointerStroke = Foreground;
+            gHeader.Foreground = foreground;
+            gScale.LabelStroke = foreground;
+            gPointer.NeedlePointerStroke = foreground;
 
             gScale.UpdateColors();
 

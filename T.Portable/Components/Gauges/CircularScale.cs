@@ -700,7 +700,7 @@ namespace T.Portable.Components.Gauges
             }
             // Takes a handle to the existing first axis; every later call edits that object, which
             // is assigned back at the end.
-            circularScale = Interop.ExecuteJavaScript(@"$0.axes[0]", CircularGaugeWebAssemblyObject); ;
+            circularScale = Interop.ExecuteJavaScript(@"$0.axes[0]", CircularGaugeWebAssemblyObject);
             Interop.ExecuteJavaScript(@"$0.ranges[0].start = $1", circularScale, StartValue);
             Interop.ExecuteJavaScript(@"$0.ranges[0].end = $1", circularScale, EndValue);
             // The range is the colored rim: full radius, constant width equal to

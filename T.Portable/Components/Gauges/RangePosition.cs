@@ -4,7 +4,7 @@ using OpenSilver;
 namespace T.Portable.Components.Gauges
 {
     /// <summary>
-    /// Not read by the shown code.
+    /// Not read by this library.
     /// </summary>
     public enum RangeCap
 	{
@@ -30,7 +30,7 @@ namespace T.Portable.Components.Gauges
         Inside,
 
         /// <summary>
-        /// Not read by the shown code, which always draws the rim from ranges[0].
+        /// Not read by CircularScale, which always draws the rim from ranges[0].
         /// </summary>
         SetAsGaugeRim,
 

@@ -298,8 +298,8 @@ namespace T.Portable.Components.Gauges
             {
                 // The pointer and range counts come from Scales[0] only. The JavaScript gauge is
                 // built with a single axis, and every item addresses axes[0].
-                int rangeLength = Scales[0].Pointers.Count;
-                for (int rangeIndex = 0; rangeIndex < rangeLength; rangeIndex++)
+                int pointerCount = Scales[0].Pointers.Count;
+                for (int pointerIndex = 0; pointerIndex < pointerCount; pointerIndex++)
                 {
                     OpenSilver.Interop.ExecuteJavaScript($@"$0.push({{}})", pointers);
                 }
@@ -825,7 +825,7 @@ namespace T.Portable.Components.Gauges
         }
 
         /// <summary>
-        /// Defines the visbiility of range.
+        /// Defines the visibility of range.
         /// </summary>
         private Visibility visibility = Visibility.Collapsed;
 
@@ -1138,7 +1138,7 @@ namespace T.Portable.Components.Gauges
         /// <summary>
         /// Defines the value of the pointer.
         /// </summary>
-        double objValue;
+        double pointerValue;
 
         /// <summary>
         /// Defines the pointer type.
@@ -1427,18 +1427,18 @@ namespace T.Portable.Components.Gauges
         {
             get
             {
-                return objValue;
+                return pointerValue;
             }
             set
             {
-                this.objValue = value;
+                this.pointerValue = value;
                 // circularPointer stays null until the gauge object is attached. Until then the
                 // value is only stored and is sent during attach.
                 if (CircularGaugeWebAssemblyObject == null || this.circularPointer == null)
                 {
                     return;
                 }
-                OpenSilver.Interop.ExecuteJavaScript(@"$0.value = $1", this.circularPointer, this.objValue);
+                OpenSilver.Interop.ExecuteJavaScript(@"$0.value = $1", this.circularPointer, this.pointerValue);
             }
         }
 
