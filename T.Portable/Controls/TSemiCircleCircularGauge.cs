@@ -1,13 +1,8 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Threading;
-using System.Windows.Resources;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Windows.Media.Effects;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using T.Portable.Components.Gauges;
@@ -201,8 +196,8 @@ namespace T.Portable.Controls
                         gScale.StartValue = minValue;
                         // With 11 major ticks there are 10 intervals. The default range of 0 to
                         // 100 gives an interval of 10.
-                        var i = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
-                        gScale.Interval = RoundDown(i, 3);
+                        var interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
+                        gScale.Interval = RoundDown(interval, 3);
                         // Both label counters are reset so the gauge rebuilds its labels for the
                         // new range.
                         labelsCreated = 0;
@@ -221,19 +216,19 @@ namespace T.Portable.Controls
         public string RangeStartLink { set { _minValueLink = value; } }
 
         public ObjectReference maxValueRun;
-        string _rmaxValueLink = "100";
+        string _maxValueLink = "100";
         [System.ComponentModel.DefaultValue("100")]
         public string MaxValueLink
         {
             get
             {
-                return _rmaxValueLink;
+                return _maxValueLink;
             }
             set
             {
-                if (_rmaxValueLink != value)
+                if (_maxValueLink != value)
                 {
-                    _rmaxValueLink = value;
+                    _maxValueLink = value;
                     NotifyPropertyChanged();
                     // Only update if the value is static (dynamic values can't be updated in the designer.)
                     if (IsStaticValue(value))
@@ -251,8 +246,8 @@ namespace T.Portable.Controls
                             gPointer.Value = pointerValue;
                         }
 
-                        var i = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
-                        gScale.Interval = RoundDown(i, 3);
+                        var interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
+                        gScale.Interval = RoundDown(interval, 3);
                         labelsCreated = 0;
                         gauge.LabelsCreated = 0;
                     }
@@ -264,8 +259,8 @@ namespace T.Portable.Controls
         /// Like the start aliases, these write only the backing field and do not touch
         /// gScale.EndValue.
         /// </summary>
-        public string EndValue { set { _rmaxValueLink = value; } }
-        public string RangeEndLink { set { _rmaxValueLink = value; } }
+        public string EndValue { set { _maxValueLink = value; } }
+        public string RangeEndLink { set { _maxValueLink = value; } }
         double _startAngle = 180;
         [System.ComponentModel.DefaultValue(180d)]
         public double StartAngle
@@ -278,8 +273,7 @@ namespace T.Portable.Controls
             {
                 // The scale is updated on every set, even when the value is unchanged. Only the
                 // change notification depends on the value differing.
-                var newValue = TConvert.ToDouble(value);
-                gScale.StartAngle = newValue;
+                gScale.StartAngle = value;
                 if (_startAngle != value)
                 {
                     _startAngle = value;
@@ -297,8 +291,7 @@ namespace T.Portable.Controls
             }
             set
             {
-                var newValue = TConvert.ToDouble(value);
-                gScale.SweepAngle = newValue;
+                gScale.SweepAngle = value;
                 if (_sweepAngle != value)
                 {
                     _sweepAngle = value;
@@ -324,10 +317,10 @@ namespace T.Portable.Controls
         {
             set
             {
-                var newValue = TConvert.ToDouble(value);
-                if (this.StartAngle > newValue)
-                    newValue += 360;
-                gScale.SweepAngle = newValue - this.StartAngle;
+                var endAngle = value;
+                if (this.StartAngle > endAngle)
+                    endAngle += 360;
+                gScale.SweepAngle = endAngle - this.StartAngle;
             }
         }
 
@@ -441,8 +434,8 @@ namespace T.Portable.Controls
                 MainScale = gScale
             };
             majorTicksQuantity = 11;
-            var i = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
-            gScale.Interval = RoundDown(i, 3);
+            var interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
+            gScale.Interval = RoundDown(interval, 3);
             this.Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantity);
             UpdateGridContent();
             // Assigned to the field directly, so the setter's parsing is skipped. The needle keeps
@@ -592,17 +585,17 @@ namespace T.Portable.Controls
                 // EndValue before the interval is derived.
                 if (gScale.StartValue > gScale.EndValue)
                 {
-                    var valueTemp = gScale.StartValue;
+                    var startValue = gScale.StartValue;
                     gScale.StartValue = gScale.EndValue;
-                    gScale.EndValue = valueTemp;
+                    gScale.EndValue = startValue;
                 }
                 // An empty range would give a zero interval. Widening it by 1 (for example 50 to
                 // 50 becomes 50 to 51) keeps the interval at 0.1.
                 if (gScale.StartValue == gScale.EndValue)
                     gScale.EndValue = gScale.StartValue + 1;
                 this.Gauge.LabelsQuantity = TConvert.ToInt(majorTicksQuantity);
-                var i = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
-                gScale.Interval = RoundDown(i, 3);
+                var interval = (gScale.EndValue - gScale.StartValue) / (majorTicksQuantity - 1);
+                gScale.Interval = RoundDown(interval, 3);
                 if (rimThicknessRun != null) { gScale.RimStrokeThickness = TK.To<double>(await rimThicknessRun.GetValueAsync()); }
                 if (linkedValueRun != null) { gScale.Pointers[0].Value = TK.To<double>(await linkedValueRun.GetValueAsync()); }
                 // The clamp runs even when no value tag is linked. A range change alone can
@@ -637,7 +630,7 @@ namespace T.Portable.Controls
             // The fields are resolved by reference, which bypasses the setters. No notification is
             // raised and the scale is not refreshed.
             WK.ResolveLabel(symbol, ref this._minValueLink, eFieldTypeTk.Numeric);
-            WK.ResolveLabel(symbol, ref this._rmaxValueLink, eFieldTypeTk.Numeric);
+            WK.ResolveLabel(symbol, ref this._maxValueLink, eFieldTypeTk.Numeric);
             WK.ResolveLabel(symbol, ref this._linkedValue, eFieldTypeTk.All);
             WK.ResolveLabel(symbol, ref this._headerLink, eFieldTypeTk.BasicString);
             WK.ResolveLabel(symbol, ref this._rimThicknessLink, eFieldTypeTk.Numeric);
@@ -711,13 +704,13 @@ namespace T.Portable.Controls
             // twice.
             this.mainGrid.Children.Clear();
             this.mainGrid.RowDefinitions.Clear();
-            var headerHeightUnit = GridUnitType.Auto;
-            var gaugeHeightUnit = GridUnitType.Star;
+            var firstRowHeight = GridUnitType.Auto;
+            var secondRowHeight = GridUnitType.Star;
             var headerRow = 1;
             var gaugeRow = 0;
             var headerHorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-            // Alignments not listed below keep the defaults: header below the gauge with an Auto
-            // height, and the gauge filling the rest of the space.
+            // Alignments not listed below keep the defaults: header below the gauge, the gauge row
+            // sized to its content and the header row taking the rest of the space.
             switch (this.HeaderAlignment)
             {
                 case TK.eTkHeaderAlignment.Center:
@@ -725,24 +718,24 @@ namespace T.Portable.Controls
                 case TK.eTkHeaderAlignment.Right:
                     headerRow = 0;
                     gaugeRow = 1;
-                    headerHeightUnit = GridUnitType.Auto;
-                    gaugeHeightUnit = GridUnitType.Star;
+                    firstRowHeight = GridUnitType.Auto;
+                    secondRowHeight = GridUnitType.Star;
                     headerHorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                     if (this.HeaderAlignment == TK.eTkHeaderAlignment.Left)
                         headerHorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     if (this.HeaderAlignment == TK.eTkHeaderAlignment.Right)
                         headerHorizontalAlignment = System.Windows.HorizontalAlignment.Right;
                     break;
-                // For these alignments the header sits below the gauge. The header row takes the
-                // remaining space and the gauge row sizes to its content.
+                // For these alignments the header sits below the gauge. The gauge row takes the
+                // remaining space and the header row sizes to its content.
                 case TK.eTkHeaderAlignment.CenterLeft:
                 case TK.eTkHeaderAlignment.LeftCenter:
                 case TK.eTkHeaderAlignment.RightCenter:
                     headerRow = 1;
                     gaugeRow = 0;
                     headerHorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-                    headerHeightUnit = GridUnitType.Star;
-                    gaugeHeightUnit = GridUnitType.Auto;
+                    firstRowHeight = GridUnitType.Star;
+                    secondRowHeight = GridUnitType.Auto;
                     if (this.HeaderAlignment == TK.eTkHeaderAlignment.LeftCenter)
                         headerHorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                     if (this.HeaderAlignment == TK.eTkHeaderAlignment.RightCenter)
@@ -751,11 +744,11 @@ namespace T.Portable.Controls
             }
             this.mainGrid.RowDefinitions.Add(new RowDefinition
             {
-                Height = new GridLength(1, headerHeightUnit),
+                Height = new GridLength(1, firstRowHeight),
             });
             this.mainGrid.RowDefinitions.Add(new RowDefinition
             {
-                Height = new GridLength(1, gaugeHeightUnit),
+                Height = new GridLength(1, secondRowHeight),
             });
             this.mainGrid.Children.Add(gauge);
             Grid.SetRow(gauge, gaugeRow);

@@ -150,21 +150,3 @@ namespace System.Windows.Threading
         public void BeginInvoke(Action action) => action();
     }
 }
-
-namespace System.Windows.Resources
-{
-    /// <summary>Marks the namespace that the controls import; none of its types is called.</summary>
-    internal static class NamespaceMarker { }
-}
-
-namespace System.Windows.Media.Animation
-{
-    /// <summary>Marks the namespace that the controls import; none of its types is called.</summary>
-    internal static class NamespaceMarker { }
-}
-
-namespace System.Windows.Media.Effects
-{
-    /// <summary>Marks the namespace that the controls import; none of its types is called.</summary>
-    internal static class NamespaceMarker { }
-}
