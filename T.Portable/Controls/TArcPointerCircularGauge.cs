@@ -10,7 +10,6 @@ namespace T.Portable.Controls
     using T.Toolkit;
     using T.Toolkit.Wpf;
     using TLibrary = T.Library;
-    using OSLibrary = OpenSilver;
     using T.Portable.Components.Gauges;
 
     /// <content>
@@ -1086,14 +1085,13 @@ namespace T.Portable.Controls
                     this._startAngle = value;
                     this.NotifyPropertyChanged("StartAngle");
 
-                    double newValue = TLibrary.TConvert.ToDouble(value);
-                    this.gScale.StartAngle = newValue;
+                    this.gScale.StartAngle = value;
                 }
             }
         }
 
         /// <summary>
-        /// The the angle of the axis arc.
+        /// The angle of the axis arc.
         /// </summary>
         [DefaultValue(270d)]
         public double SweepAngle
@@ -1110,8 +1108,7 @@ namespace T.Portable.Controls
                     this._sweepAngle = value;
                     this.NotifyPropertyChanged("SweepAngle");
 
-                    var newValue = TLibrary.TConvert.ToDouble(value);
-                    this.gScale.SweepAngle = newValue;
+                    this.gScale.SweepAngle = value;
                 }
             }
         }
@@ -1134,7 +1131,7 @@ namespace T.Portable.Controls
         {
             set
             {
-                double endAngle = TLibrary.TConvert.ToDouble(value);
+                double endAngle = value;
                 // An end angle below the start wraps by a full turn. For example, start 135 and
                 // end 45 give 405 - 135 = 270.
                 if (this.StartAngle > endAngle)
