@@ -466,12 +466,12 @@ namespace T.Portable.Controls
             data.Columns.Add(Col.Extra5, typeof(string));
 
             DataRow row;
-            var ran = new Random();
+            var random = new Random();
 
             var startTime = TConvert.ToDateTime(StartDateTime);
 
             // Values starting with "Tag." or that do not parse fall back to the last hour.
-            if (StartDateTime.StartsWith("Tag.") || !DateTime.TryParse(StartDateTime, out DateTime result))
+            if (StartDateTime.StartsWith("Tag.") || !DateTime.TryParse(StartDateTime, out _))
             {
                 startTime = DateTime.Now.AddHours(-1);
             }
@@ -482,7 +482,7 @@ namespace T.Portable.Controls
 
             var finalTime = TConvert.ToDateTime(EndDateTime);
 
-            if (EndDateTime.StartsWith("Tag.") || !DateTime.TryParse(EndDateTime, out DateTime result2))
+            if (EndDateTime.StartsWith("Tag.") || !DateTime.TryParse(EndDateTime, out _))
             {
                 finalTime = DateTime.Now;
             }
@@ -490,7 +490,7 @@ namespace T.Portable.Controls
             endTimeMockData = finalTime.ToString();
 
             var interval = finalTime - startTime;
-            var dblInterval = interval.TotalMilliseconds;
+            var intervalMilliseconds = interval.TotalMilliseconds;
 
             var numberOfMocks = 20;
 
@@ -513,13 +513,13 @@ namespace T.Portable.Controls
 
                 // Duration is one step in minutes, so each row ends where the next starts. For a
                 // one-hour window each row gets 180,000 ms, that is 3 minutes.
-                actualInterval = (dblInterval / numberOfMocks) * (i + 1);
+                actualInterval = (intervalMilliseconds / numberOfMocks) * (i + 1);
 
-                var nextActualInterval = (dblInterval / numberOfMocks) / 60000;
+                var durationMinutes = (intervalMilliseconds / numberOfMocks) / 60000;
 
-                row[Col.Duration] = nextActualInterval;
+                row[Col.Duration] = durationMinutes;
                 // Next(1, 4) yields states 1 to 3 only.
-                row[Col.State] = ran.Next(1, 4);
+                row[Col.State] = random.Next(1, 4);
 
                 data.Rows.Add(row);
             }
@@ -596,7 +596,7 @@ namespace T.Portable.Controls
 
                 Rectangle rect = new Rectangle
                 {
-                    Fill = (SolidColorBrush)GetStateColor(TConvert.To<int>(timelineData[Col.State]))
+                    Fill = GetStateColor(TConvert.To<int>(timelineData[Col.State]))
                 };
 
                 rect.MouseRightButtonDown += Rect_MouseRightButtonDown;
@@ -612,7 +612,7 @@ namespace T.Portable.Controls
                     // existing segments only after the next rebuild.
                     if (ShowTooltipOnHover)
                     {
-                        this.SetToolTipOnHoover(rect, (rect.Tag as object[])[0]);
+                        this.SetToolTipOnHover(rect, (rect.Tag as object[])[0]);
                     }
 
                     // The counter advances only for segments with tooltips. The Index written on
@@ -627,7 +627,7 @@ namespace T.Portable.Controls
             }
         }
 
-        private void SetToolTipOnHoover(FrameworkElement el,  object content)
+        private void SetToolTipOnHover(FrameworkElement el,  object content)
         {
             ToolTip tooltip = new ToolTip
             {
@@ -688,7 +688,7 @@ namespace T.Portable.Controls
                 Rectangle item = (Rectangle)grid_Marks.Children[children];
                 if (item != null)
                 {
-                    ToolTip rctTooltip = (item as FrameworkElement).ToolTip as ToolTip;
+                    ToolTip rctTooltip = item.ToolTip as ToolTip;
                     if (rctTooltip != null)
                     {
                         rctTooltip.IsOpen = false;
@@ -751,11 +751,11 @@ namespace T.Portable.Controls
                     var timePortionDuration = TConvert.To<double>(timelineData[Col.Duration]);
                     int timePortionState = TConvert.To<int>(timelineData[Col.State]);
                     string timePortionReason = TConvert.To<string>(timelineData[Col.Reason]);
-                    string timePortionextra1 = TConvert.To<string>(timelineData[Col.Extra1]);
-                    string timePortionextra2 = TConvert.To<string>(timelineData[Col.Extra2]);
-                    string timePortionextra3 = TConvert.To<string>(timelineData[Col.Extra3]);
-                    string timePortionextra4 = TConvert.To<string>(timelineData[Col.Extra4]);
-                    string timePortionextra5 = TConvert.To<string>(timelineData[Col.Extra5]);
+                    string timePortionExtra1 = TConvert.To<string>(timelineData[Col.Extra1]);
+                    string timePortionExtra2 = TConvert.To<string>(timelineData[Col.Extra2]);
+                    string timePortionExtra3 = TConvert.To<string>(timelineData[Col.Extra3]);
+                    string timePortionExtra4 = TConvert.To<string>(timelineData[Col.Extra4]);
+                    string timePortionExtra5 = TConvert.To<string>(timelineData[Col.Extra5]);
 
                     // Check if the first row in the dataset is higher than the start time portion, then fill the difference units with blank
                     if (timelineRowCounter == 0)
@@ -780,15 +780,15 @@ namespace T.Portable.Controls
                         {
                             if (timePortionStartTime.AddMinutes(timePortionDuration) == endTimePortion)
                             {
-                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, timePortionDuration, timePortionState, timePortionReason, timePortionextra1,
-                                    timePortionextra2, timePortionextra3, timePortionextra4, timePortionextra5 });
+                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, timePortionDuration, timePortionState, timePortionReason, timePortionExtra1,
+                                    timePortionExtra2, timePortionExtra3, timePortionExtra4, timePortionExtra5 });
                             }
                             else if (timePortionStartTime.AddMinutes(timePortionDuration) < endTimePortion)
                             {
                                 // The row ends before the window end, so it is kept whole and a
                                 // "Blank" row fills from its end to the window end.
-                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, timePortionDuration, timePortionState, timePortionReason, timePortionextra1,
-                                    timePortionextra2, timePortionextra3, timePortionextra4, timePortionextra5 });
+                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, timePortionDuration, timePortionState, timePortionReason, timePortionExtra1,
+                                    timePortionExtra2, timePortionExtra3, timePortionExtra4, timePortionExtra5 });
 
                                 TimeSpan tsLastBitTimePortion = endTimePortion - timePortionStartTime.AddMinutes(timePortionDuration);
                                 // Filler rows set only the first four columns, so their Extra
@@ -800,8 +800,8 @@ namespace T.Portable.Controls
                                 // The row runs past the window end, so it is clipped to the
                                 // minutes between its start and the window end.
                                 TimeSpan tsLastBitTimePortion = endTimePortion - timePortionStartTime;
-                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, tsLastBitTimePortion.TotalMinutes, timePortionState, timePortionReason, timePortionextra1,
-                                    timePortionextra2, timePortionextra3, timePortionextra4, timePortionextra5 });
+                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, tsLastBitTimePortion.TotalMinutes, timePortionState, timePortionReason, timePortionExtra1,
+                                    timePortionExtra2, timePortionExtra3, timePortionExtra4, timePortionExtra5 });
                             }
                         }
 
@@ -820,8 +820,8 @@ namespace T.Portable.Controls
                             // is dropped, and no filler is added in its place.
                             if (timePortionStartTime.AddMinutes(timePortionDuration) <= endTimePortion)
                             {
-                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, timePortionDuration, timePortionState, timePortionReason, timePortionextra1,
-                                    timePortionextra2, timePortionextra3, timePortionextra4, timePortionextra5 });
+                                mUpdatedTimelineDataTable.Rows.Add(new object[] { timePortionStartTime, timePortionDuration, timePortionState, timePortionReason, timePortionExtra1,
+                                    timePortionExtra2, timePortionExtra3, timePortionExtra4, timePortionExtra5 });
 
                                 // Safe to index counter + 1 here, because the last row takes the
                                 // other branch.
@@ -866,17 +866,17 @@ namespace T.Portable.Controls
             {
                 // Only the text between the first and second '=' is used as the value, and lines
                 // without '=' are skipped.
-                string[] TagItem = item.Split('=');
+                string[] tagItem = item.Split('=');
 
-                if (TagItem != null && TagItem.Length > 1)
+                if (tagItem != null && tagItem.Length > 1)
                 {
-                    var tagName = TagItem[0];
+                    var tagName = tagItem[0];
 
                     if (!string.IsNullOrEmpty(tagName))
                     {
                         tagName = tagName.Trim();
 
-                        var tagValue = TagItem[1];
+                        var tagValue = tagItem[1];
 
                         if (!string.IsNullOrEmpty(tagValue))
                         {
@@ -945,7 +945,7 @@ namespace T.Portable.Controls
                 sb.Append(string.Format("EndTime = {0}\n", endTime));
             }
 
-            col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Duration); ;
+            col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Duration);
             if (col != null)
             {
                 sb.Append(string.Format("Duration = {0}\n", TConvert.To<double>(timelineData[Col.Duration])));
@@ -958,31 +958,31 @@ namespace T.Portable.Controls
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra1);
-            if (col != null && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra1]), out var extra1))
+            if (col != null && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra1]), out var extra1))
             {
                 sb.Append( extra1[0] + " = " + extra1[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra2);
-            if (col != null && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra2]), out var extra2))
+            if (col != null && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra2]), out var extra2))
             {
                 sb.Append(extra2[0] + " = " + extra2[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra3);
-            if (col != null && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra3]), out var extra3))
+            if (col != null && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra3]), out var extra3))
             {
                 sb.Append(extra3[0] + " = " + extra3[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra4);
-            if (col != null && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra4]), out var extra4))
+            if (col != null && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra4]), out var extra4))
             {
                 sb.Append(extra4[0] + " = " + extra4[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra5);
-            if (col != null && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra5]), out var extra5))
+            if (col != null && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra5]), out var extra5))
             {
                 sb.Append(extra5[0] + " = " + extra5[1] + "\n");
             }
@@ -1008,7 +1008,7 @@ namespace T.Portable.Controls
                     TConvert.To<DateTime>(timelineData[Col.StartTime]).AddMinutes(TConvert.To<double>(timelineData[Col.Duration]))));
             }
 
-            col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Duration); ;
+            col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Duration);
             if (col != null && col.ShowInTooltip)
             {
                 sb.Append(string.Format("Duration = {0}\n", TConvert.To<double>(timelineData[Col.Duration])));
@@ -1021,31 +1021,31 @@ namespace T.Portable.Controls
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra1);
-            if (col != null && col.ShowInTooltip && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra1]), out var extra1))
+            if (col != null && col.ShowInTooltip && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra1]), out var extra1))
             {
                 sb.Append(extra1[0] + " = " + extra1[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra2);
-            if (col != null && col.ShowInTooltip && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra2]), out var extra2))
+            if (col != null && col.ShowInTooltip && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra2]), out var extra2))
             {
                 sb.Append(extra2[0] + " = " + extra2[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra3);
-            if (col != null && col.ShowInTooltip && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra3]), out var extra3))
+            if (col != null && col.ShowInTooltip && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra3]), out var extra3))
             {
                 sb.Append(extra3[0] + " = " + extra3[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra4);
-            if (col != null && col.ShowInTooltip && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra4]), out var extra4))
+            if (col != null && col.ShowInTooltip && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra4]), out var extra4))
             {
                 sb.Append(extra4[0] + " = " + extra4[1] + "\n");
             }
 
             col = mColumnSet.FirstOrDefault(x => x.FieldName == Col.Extra5);
-            if (col != null && col.ShowInTooltip && GetAdditinalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra5]), out var extra5))
+            if (col != null && col.ShowInTooltip && GetAdditionalDataForTooltip(TConvert.To<string>(timelineData[Col.Extra5]), out var extra5))
             {
                 sb.Append(extra5[0] + " = " + extra5[1] + "\n");
             }
@@ -1053,7 +1053,7 @@ namespace T.Portable.Controls
             return sb.ToString();
         }
 
-        private bool GetAdditinalDataForTooltip(string data, out string[] tooltipdata)
+        private bool GetAdditionalDataForTooltip(string data, out string[] tooltipdata)
         {
             if (string.IsNullOrEmpty(data))
             {
@@ -1170,7 +1170,7 @@ namespace T.Portable.Controls
                         HorizontalAlignment = HorizontalAlignment.Left
                     };
 
-                    this.SetToolTipOnHoover(label, tickLabels[tickLabelCounter] + " " + dateTickLabels[tickLabelCounter]);
+                    this.SetToolTipOnHover(label, tickLabels[tickLabelCounter] + " " + dateTickLabels[tickLabelCounter]);
 
                     grid_Labels.Children.Add(label);
                     Grid.SetRow(label, 0);
@@ -1191,7 +1191,7 @@ namespace T.Portable.Controls
                         HorizontalAlignment = HorizontalAlignment.Right
                     };
 
-                    this.SetToolTipOnHoover(label, tickLabels[tickLabelCounter] + " " + dateTickLabels[tickLabelCounter]);
+                    this.SetToolTipOnHover(label, tickLabels[tickLabelCounter] + " " + dateTickLabels[tickLabelCounter]);
 
                     grid_Labels.Children.Add(label);
 
@@ -1214,7 +1214,7 @@ namespace T.Portable.Controls
                         HorizontalAlignment = HorizontalAlignment.Center
                     };
 
-                    this.SetToolTipOnHoover(label, tickLabels[tickLabelCounter] + " " + dateTickLabels[tickLabelCounter]);
+                    this.SetToolTipOnHover(label, tickLabels[tickLabelCounter] + " " + dateTickLabels[tickLabelCounter]);
 
                     grid_Labels.Children.Add(label);
 
@@ -1377,7 +1377,7 @@ namespace T.Portable.Controls
                 foreach (var column in columnsSet)
                 {
                     // Fields whose name starts with "Additional Data" are stored as
-                    // "SourceColumn:value". GetAdditinalDataForTooltip later splits them back into
+                    // "SourceColumn:value". GetAdditionalDataForTooltip later splits them back into
                     // a label and a value.
                     if (column.FieldName.StartsWith("Additional Data"))
                     {
@@ -1611,17 +1611,17 @@ namespace T.Portable.Controls
 
                 // Surrounding quotes are removed before untokenizing, so a quoted name still
                 // parses as a reference.
-                var starDateTimeString1 = StartDateTime.Trim('"');
-                var starDateTimeString = WK.UntokenizeObjectName(starDateTimeString1);
+                var startDateTimeName = StartDateTime.Trim('"');
+                var startDateTimeString = WK.UntokenizeObjectName(startDateTimeName);
 
-                mStartDateTimeRun = ObjectReference.ParseString(starDateTimeString);
+                mStartDateTimeRun = ObjectReference.ParseString(startDateTimeString);
 
 
                 if (!WK.IsUpdatingReport && mStartDateTimeRun != null)
                     this.mStartDateTimeRun.RegisterEvent(this.HandleTagEvent);
 
-                var endDateTimeString1 = EndDateTime.Trim('"');
-                var endDateTimeString = WK.UntokenizeObjectName(endDateTimeString1);
+                var endDateTimeName = EndDateTime.Trim('"');
+                var endDateTimeString = WK.UntokenizeObjectName(endDateTimeName);
 
                 this.mEndDateTimeRun = ObjectReference.ParseString(endDateTimeString);
 
@@ -1629,7 +1629,7 @@ namespace T.Portable.Controls
                     this.mEndDateTimeRun.RegisterEvent(this.HandleTagEvent);
 
                 //
-                // Custome Object for Selecting a row on click
+                // Custom object for selecting a row on click
                 //
                 var varName = WK.UntokenizeObjectName(SelectedRow.Trim());
                 this.mSelectedRowRun = ObjectReference.ParseExpression(varName);
@@ -1638,7 +1638,7 @@ namespace T.Portable.Controls
                     this.mSelectedRowRun.RegisterEvent(this.HandleTagSelectRowEvent);
 
                 //
-                // Custome Object for Selecting a index on click
+                // Custom object for selecting an index on click
                 //
                 var varIndexName = WK.UntokenizeObjectName(SelectedIndex.Trim());
                 this.mSelectedIndexRun = ObjectReference.ParseExpression(varIndexName);
