@@ -54,8 +54,8 @@ namespace T.Portable.Controls
             // With n characters this is CharacterWidth * n + (n - 1) * Spacing. For
             // example, three characters 30 wide with spacing 10 give 30 * 3 + 2 * 10 = 110. Value
             // must not be null. An empty string gives -Spacing, which Math.Max raises to 10.
-            double w = CharacterWidth * Value.Length + (Value.Length - 1) * Spacing;
-            Canvas.Width = Math.Max(10, w);
+            double width = CharacterWidth * Value.Length + (Value.Length - 1) * Spacing;
+            Canvas.Width = Math.Max(10, width);
             Canvas.Height = CharacterHeight;
             // Draw each character in the value
             foreach (char c in Value)
@@ -248,7 +248,7 @@ namespace T.Portable.Controls
         /// redraw without a null display.
         /// </summary>
         SevenSegmentDisplay segments;
-        Border myBorder;
+        Border border;
         public double _characterHeight = 30;
         public event PropertyChangedEventHandler PropertyChanged;
         public void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = "")
@@ -406,8 +406,8 @@ namespace T.Portable.Controls
             segments.Canvas.VerticalAlignment = VerticalAlignment.Center;
             segments.Canvas.HorizontalAlignment = HorizontalAlignment.Center;
             // The border holds only the segment canvas and replaces any earlier Content.
-            myBorder = new Border() { Child = segments.Canvas, BorderThickness = new Thickness(1), BorderBrush = new SolidColorBrush(WK.GetThemeColor(eTKBrush.Background)) };
-            Content = myBorder;
+            border = new Border() { Child = segments.Canvas, BorderThickness = new Thickness(1), BorderBrush = new SolidColorBrush(WK.GetThemeColor(eTKBrush.Background)) };
+            Content = border;
 
             Loaded += TDigitalGauge_Loaded;
 
@@ -466,11 +466,11 @@ namespace T.Portable.Controls
         {
             UpdateColors();
 
-            ObjectReference or = ObjectReference.ParseExpression(LinkedValue.Trim());
+            ObjectReference reference = ObjectReference.ParseExpression(LinkedValue.Trim());
             // The handler is registered only when the expression parses and no report update is
             // running.
-            if (WK.IsUpdatingReport == false && or != null)
-                or.RegisterEvent(HandleTagEvent);
+            if (WK.IsUpdatingReport == false && reference != null)
+                reference.RegisterEvent(HandleTagEvent);
             // Queued once, so the current value shows without waiting for a change.
             ObjectReference.AddEventToExecute(HandleTagEvent);
         }
@@ -481,11 +481,11 @@ namespace T.Portable.Controls
             {
                 // LinkedValue is parsed again on every event, so a link changed after StartRuntime
                 // is read here instead of the one that was registered.
-                ObjectReference or = ObjectReference.ParseExpression(LinkedValue.Trim());
-                if (or != null)
+                ObjectReference reference = ObjectReference.ParseExpression(LinkedValue.Trim());
+                if (reference != null)
                 {
                     // Only the display shows the live value. DesignerText is left unchanged.
-                    segments.Value = To<string>(await or.GetValueAsync());
+                    segments.Value = To<string>(await reference.GetValueAsync());
                     segments.DrawCharacters();
                 }
             }
