@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
 
