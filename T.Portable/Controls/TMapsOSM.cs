@@ -26,7 +26,7 @@ namespace T.Portable.Controls
 
         #endregion
 
-        #region kons
+        #region Constructor
 
         /// <summary>
         /// The Grid must be assigned to Content before AddContentToControl, which casts Content to
@@ -495,9 +495,9 @@ namespace T.Portable.Controls
 
         #region private params
 
-        bool isZoomToCoodinates = false;
-        Point minLatLongZoomToCordinates;
-        Point maxLatLongZoomToCordinates;
+        bool isZoomToCoordinates = false;
+        Point minLatLongZoomToCoordinates;
+        Point maxLatLongZoomToCoordinates;
 
         public delegate void MarkerClickEventHandler(Object sender, MarkerChangedEventArgs e);
         public event MarkerClickEventHandler MarkerClicked;
@@ -825,14 +825,14 @@ namespace T.Portable.Controls
             this.mapObj.ChangeMarkerSettings(latitude, longitude, name, color, shape, tag, markerIndex);
         }
 
-        public void AddNavigationLine(double latitude, double longitude, string dashArray, string color, double width, double height, bool visible)
+        public void AddNavigationLine(double latitude, double longitude, string dashArray, string color, double width, double angle, bool visible)
         {
             if (mapObj == null)
             {
                 return;
             }
 
-            this.mapObj.AddNavigationLine(latitude, longitude, dashArray, color, width, height, visible);
+            this.mapObj.AddNavigationLine(latitude, longitude, dashArray, color, width, angle, visible);
         }
 
         /// <summary>

@@ -84,8 +84,8 @@ namespace T.Portable.Components.Maps
                 }
                 else if (value is TextBlock)
                 {
-                    header = (TextBlock)value;
-                    TextBlock textBlockHeader = value as TextBlock;
+                    header = value;
+                    TextBlock textBlockHeader = (TextBlock)value;
                     // Null text is stored as "" so OnLoaded never passes null as the title. The
                     // live update below sends Text as it is, which may be null.
                     headerText = textBlockHeader.Text ?? ""; 
@@ -944,7 +944,7 @@ namespace T.Portable.Components.Maps
         }
 
 
-        public void ZoomToCoordinates(double minLatitude, double minLongitude, double maxLatitude, double MaxLongitude)
+        public void ZoomToCoordinates(double minLatitude, double minLongitude, double maxLatitude, double maxLongitude)
         {
             try
             {
@@ -955,7 +955,7 @@ namespace T.Portable.Components.Maps
 
                 // The arguments follow the library's order: minimum latitude, minimum longitude,
                 // maximum latitude, maximum longitude. No refresh is called afterwards.
-                Interop.ExecuteJavaScript("$0.zoomToCoordinates($1, $2, $3, $4)", mapObj, minLatitude, minLongitude, maxLatitude, MaxLongitude);
+                Interop.ExecuteJavaScript("$0.zoomToCoordinates($1, $2, $3, $4)", mapObj, minLatitude, minLongitude, maxLatitude, maxLongitude);
             }
             catch (Exception ex)
             {
