@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
-using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,7 +10,6 @@ using T.Toolkit.Wpf;
 using T.Library;
 using System.Windows.Media;
 using W = T.Toolkit.Wpf.WK;
-using System.ComponentModel.Design;
 using static T.Toolkit.TK;
 
 
@@ -123,12 +120,12 @@ namespace T.Portable.Controls
                 if (_headerLink != value)
                 {
                     _headerLink = value;
-                    NotifyPropertyChanged(nameof(HeaderLink ));
+                    NotifyPropertyChanged(nameof(HeaderLink));
                     // The header shows the untokenized name of the link. At runtime HandleTagEvent
                     // replaces it with the resolved value.
-                    string s = W.UntokenizeObjectName(value);
+                    string text = W.UntokenizeObjectName(value);
                     if (gHeader != null)
-                        gHeader.Text = s;
+                        gHeader.Text = text;
                 }
             }
         }
@@ -320,8 +317,7 @@ namespace T.Portable.Controls
             {
                 // The scale is updated even when the value is unchanged, but a notification is
                 // raised only on a change.
-                double d = value.To<double>();
-                gScale.StartAngle = d;
+                gScale.StartAngle = value;
                 if (_startAngle != value)
                 {                    
                     _startAngle = value;
@@ -340,8 +336,7 @@ namespace T.Portable.Controls
             }
             set
             {
-                double d = value.To<double>();
-                gScale.SweepAngle = d;
+                gScale.SweepAngle = value;
                 if (_sweepAngle != value)
                 {
                     _sweepAngle = value;
@@ -368,7 +363,7 @@ namespace T.Portable.Controls
         {
             set
             {
-                var end = value.To<double>();
+                var end = value;
                 if (StartAngle > end)
                     end += 360;
                 gScale.SweepAngle = end - StartAngle;
@@ -1066,8 +1061,6 @@ namespace T.Portable.Controls
             };
 
             this.majorTicksQuantity = 11d;
-
-            this.majorTicksQuantity = 11d;
             double interval = (gScale.EndValue - gScale.StartValue) / (this.majorTicksQuantity - 1d);
             gScale.Interval = this.RoundDown(interval, 3);
             // The label count matches majorTicksQuantity, which is 11 labels over 10 intervals.
@@ -1546,10 +1539,10 @@ namespace T.Portable.Controls
             this.mainGrid.Children.Clear();
             this.mainGrid.RowDefinitions.Clear();
 
-            GridUnitType headerSizeType = GridUnitType.Star;
-            GridUnitType visualSizeType = GridUnitType.Auto;
-            GridUnitType annotationSizeType = GridUnitType.Star;
-            GridUnitType additionalSizeType = GridUnitType.Auto;
+            GridUnitType firstRowHeight = GridUnitType.Star;
+            GridUnitType secondRowHeight = GridUnitType.Auto;
+            GridUnitType thirdRowHeight = GridUnitType.Star;
+            GridUnitType fourthRowHeight = GridUnitType.Auto;
 
             // These defaults equal the Center layout, so an enum value not listed in the switch is
             // laid out like Center.
@@ -1576,10 +1569,10 @@ namespace T.Portable.Controls
                     visualRow = 1;
                     annotationRow = 2;
 
-                    headerSizeType = GridUnitType.Auto;
-                    visualSizeType = GridUnitType.Star;
-                    annotationSizeType = GridUnitType.Auto;
-                    additionalSizeType = GridUnitType.Star;
+                    firstRowHeight = GridUnitType.Auto;
+                    secondRowHeight = GridUnitType.Star;
+                    thirdRowHeight = GridUnitType.Auto;
+                    fourthRowHeight = GridUnitType.Star;
 
                     horizontalAlignment = HorizontalAlignment.Center;
                     if (this.HeaderAlignment == eTkHeaderAlignment.Left)
@@ -1599,10 +1592,10 @@ namespace T.Portable.Controls
 
                     horizontalAlignment = HorizontalAlignment.Center;
 
-                    headerSizeType = GridUnitType.Star;
-                    visualSizeType = GridUnitType.Auto;
-                    annotationSizeType = GridUnitType.Star;
-                    additionalSizeType = GridUnitType.Auto;
+                    firstRowHeight = GridUnitType.Star;
+                    secondRowHeight = GridUnitType.Auto;
+                    thirdRowHeight = GridUnitType.Star;
+                    fourthRowHeight = GridUnitType.Auto;
 
                     if (this.HeaderAlignment == eTkHeaderAlignment.Top)
                         horizontalAlignment = HorizontalAlignment.Left;
@@ -1614,10 +1607,10 @@ namespace T.Portable.Controls
 
 
 
-            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, headerSizeType) });
-            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, visualSizeType) });
-            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, annotationSizeType) });
-            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, additionalSizeType) });
+            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, firstRowHeight) });
+            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, secondRowHeight) });
+            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, thirdRowHeight) });
+            this.mainGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, fourthRowHeight) });
 
             this.mainGrid.Children.Add(this.gauge);
             Grid.SetRow(this.gauge, visualRow);
