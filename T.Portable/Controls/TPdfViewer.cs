@@ -9,7 +9,6 @@ namespace T.Portable.Controls
 
     using T.Library;
     using T.Toolkit;
-    using T.Toolkit.Mvvm;
     using T.Toolkit.Wpf;
     using System;
     using System.Threading.Tasks;
@@ -38,7 +37,7 @@ namespace T.Portable.Controls
         /// <summary>
         /// Stays null until StartRuntime parses LinkedValue, and also when parsing yields nothing.
         /// </summary>
-        private ObjectReference linkedValurRun = null;
+        private ObjectReference linkedValueRun = null;
         private string _linkedValue = "";
 
         /// <summary>
@@ -111,7 +110,7 @@ namespace T.Portable.Controls
         {
             // Releases the linked value reference through ref, so the field is updated by the
             // helper.
-            WK.Dispose(ref linkedValurRun);
+            WK.Dispose(ref linkedValueRun);
 
             if(pdfViewer != null)
             {
@@ -216,13 +215,13 @@ namespace T.Portable.Controls
                 CreateControlAndAddToGrid();
 
                 //update link var
-                WK.Dispose(ref linkedValurRun);
-                linkedValurRun = ObjectReference.ParseString(WK.UntokenizeObjectName(_linkedValue.Trim()));
+                WK.Dispose(ref linkedValueRun);
+                linkedValueRun = ObjectReference.ParseString(WK.UntokenizeObjectName(_linkedValue.Trim()));
                 // While a report is updating, no change event is registered on the linked value.
                 // The handler then runs only through the execute list below.
                 if (!WK.IsUpdatingReport)
-                    if (linkedValurRun != null)
-                        linkedValurRun.RegisterEvent(HandleTagEvent);
+                    if (linkedValueRun != null)
+                        linkedValueRun.RegisterEvent(HandleTagEvent);
 
                 //always should be register if another event place it to StartRuntime on another control.
                 ObjectReference.AddEventToExecute(HandleTagEvent);
@@ -238,8 +237,8 @@ namespace T.Portable.Controls
         public async Task HandleTagEvent()
         {
             String urlVal = "";
-            if (linkedValurRun != null)
-                urlVal = (TConvert.ToString(await linkedValurRun.GetValueAsync(false, null)) ?? "").Trim();
+            if (linkedValueRun != null)
+                urlVal = (TConvert.ToString(await linkedValueRun.GetValueAsync(false, null)) ?? "").Trim();
 
             // A null or empty value leaves the current document in place.
             if (String.IsNullOrEmpty(urlVal)) return;

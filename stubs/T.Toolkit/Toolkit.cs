@@ -1,4 +1,4 @@
-// Stand-in for the vendor toolkit's T.Toolkit and T.Toolkit.Mvvm, which are not here: written from
+// Stand-in for the vendor toolkit's T.Toolkit namespace, which is not here: written from
 // their callers in the library, with only the members they call. The enums hold every member name
 // that any file uses.
 using System;
@@ -114,10 +114,4 @@ namespace T.Toolkit
                 return new XmlSerializer(type).Deserialize(reader);
         }
     }
-}
-
-namespace T.Toolkit.Mvvm
-{
-    /// <summary>Marks the namespace that the controls import; none of its types is called.</summary>
-    internal static class NamespaceMarker { }
 }

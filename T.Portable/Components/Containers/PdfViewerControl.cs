@@ -51,8 +51,10 @@ namespace T.Portable.Components.Containers
             string root = TConvert.ToString(Interop.ExecuteJavaScript("window.location.href")) ?? "";
             root = new Uri(new Uri(root), "Libraries/ej2/dist/ej2-pdfviewer-lib").ToString();
 
-            pdfViewerControl = Interop.ExecuteJavaScript(
-            "new ej.pdfviewer.PdfViewer({\r\n                resourceUrl: $0,\r\n                documentPath: $1,\r\n            })", root, url);
+            pdfViewerControl = Interop.ExecuteJavaScript(@"new ej.pdfviewer.PdfViewer({
+                resourceUrl: $0,
+                documentPath: $1,
+            })", root, url);
 
             // The viewer is mounted into this control's own div, selected by its id.
             Interop.ExecuteJavaScript(
