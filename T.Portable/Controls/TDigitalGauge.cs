@@ -497,7 +497,7 @@ namespace T.Portable.Controls
                 WK.ExceptionLog(ex);
             }
         }
-        #region convert string to string
+        #region Labels, tokens and clipboard
         public void OnFinishClipboardCopy()
         {
             LinkedValue = WK.OnFinishClipboardCopy(LinkedValue);

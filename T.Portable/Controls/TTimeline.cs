@@ -19,8 +19,7 @@ namespace T.Portable.Controls
 {
     public partial class TTimeline: UserControl, IPortableControl, IDisposable, INotifyPropertyChanged, IListChanged
     { 
-        #region Constructor
-        //Elements
+        #region Elements
         private readonly Grid gridMain;
         private readonly Border mainBorder;
         private readonly Grid grid_Marks;
@@ -357,7 +356,7 @@ namespace T.Portable.Controls
         /// Write-only alias for the linked value. It sets the field directly and raises no change
         /// notification.
         /// </summary>
-        public string DataSource /// For backward compatibility
+        public string DataSource // For backward compatibility
         {
             set { _linkedValue = value; }
         }
